@@ -1,0 +1,10 @@
+namespace Quaretra.Network.Model.Asset
+{
+	/// <summary>
+	/// Only an external resource URL.
+	/// </summary>
+	public class ExtraResourceData : IAsset
+	{
+		public string url;
+	}
+}
