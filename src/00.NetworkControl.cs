@@ -294,6 +294,7 @@ namespace Quaretra
 						AccountControl.PolicyAddress = new string[] { pri_kr, pri_en };
 						WebNoticeAddress = web_not;
 						AssetControl.ForcedServerCode = fsc;
+						AssetControl.Address = mra;
 					}
 					catch (System.Exception e)
 					{

@@ -4,6 +4,7 @@ namespace Quaretra
 	using System.Collections.Generic;
 
 	using UnityEngine;
+	using Ext.Unity3D;
 
 
 	/// <summary>
@@ -60,7 +61,7 @@ namespace Quaretra
 							case (int)CommonResult.Success:
 								// 받은 아이템 보여주기.
 								popup.Hide();
-								ProvidePresenter.AddParam(ProvidePresenter.ViewType.All, stackable: false, sendNotice: false);
+								ProvidePresenter.AddParam(ProvidePresenter.ViewType.All, false, false);
 								ProvidePresenter.Open(() =>
 								{
 									popup.Show();

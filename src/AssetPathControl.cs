@@ -11,7 +11,7 @@ namespace Quaretra
     /// Static helpers and fixed paths for cached downloads. Every folder constant ends in '/', so a
     /// file name can be appended directly without a separator.
     /// </summary>
-    public class AssetPathControl
+    public static class AssetPathControl
     {
         private const int STRING_BUILDER_CAPACITY = 512;
 
@@ -64,7 +64,7 @@ namespace Quaretra
         /// TEXTURE; video, sound, binary and seq files all load as BYTES and differ only in
         /// extension.
         /// </summary>
-        public static DownloadPath ToImagePath(string url, string folder, string filename, string suffix = null)
+        public static DownloadPath ToImagePath(this string url, string folder, string filename, string suffix = null)
         {
             return ToPath(DownloadType.TEXTURE, url, folder, filename, suffix, ".i.bytes");
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Ext;
 using Quaretra.Network.Command;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Model.Entity;
 
 namespace Quaretra
@@ -180,6 +180,7 @@ namespace Quaretra
                         }
                         ItemList.Add(new AttendanceItem(data, takeRewardArray[i]));
                     }
+                    ComebackAttendanceGetAndTake(null);
 
                     if (callback != null)
                     {

@@ -3,18 +3,6 @@ using Ext.Unity3D.Cdn;
 namespace Quaretra
 {
 	/// <summary>
-	/// Kind of reward icon shown for an attendance product.
-	/// </summary>
-	public enum IconType
-	{
-		None,
-		Item,
-		Quantity,
-		CardPack,
-		Pearl
-	}
-
-	/// <summary>
 	/// An attendance reward; a null field makes IsValid false.
 	/// </summary>
 	public class AttendanceProduct

@@ -4,7 +4,7 @@ namespace Quaretra
     using Quaretra.Network.Storage;
     using Ext;
     using Ext.Debugging;
-    using Ext.Unity3D.Cdn.WWWFile;
+    using static Ext.Unity3D.Cdn.WWWFile;
     using System;
     using System.Collections.Generic;
     using UnityEngine;

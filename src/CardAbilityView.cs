@@ -2,7 +2,6 @@ using Ext;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;
 
-using Ext.Json;
 
 using UnityEngine;
 using UnityEngine.UI;

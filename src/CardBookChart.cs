@@ -1,7 +1,7 @@
 #pragma warning disable 0168
 #pragma warning disable 1591
 
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 
 namespace Quaretra {
 	/// <summary>

@@ -1,7 +1,6 @@
 #pragma warning disable 0168
 #pragma warning disable 1591
 
-using Ext.Unity3D.Cdn.WWWFile;
 using Newtonsoft.Json.Linq;
 
 namespace Quaretra {

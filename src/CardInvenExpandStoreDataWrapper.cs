@@ -3,7 +3,7 @@ namespace Quaretra
     using Quaretra.Network.Model.Asset;
     using Quaretra.Network.Storage;
     using Ext;
-    using Ext.Unity3D.Cdn.WWWFile;
+    using static Ext.Unity3D.Cdn.WWWFile;
     using System;
     using System.Collections.Generic;
     using UnityEngine;
@@ -172,7 +172,7 @@ namespace Quaretra
             {
                 get
                 {
-                    if (LocaleControl.LanguageBuiltInType == BuiltInLanguage.KR)
+                    if (LocaleControl.LanguageBuiltInType == LanguageControl.BuiltInType.KR)
                     {
                         if (this.productImagePathKR == null)
                         {
@@ -194,7 +194,7 @@ namespace Quaretra
             {
                 get
                 {
-                    if (LocaleControl.LanguageBuiltInType == BuiltInLanguage.KR)
+                    if (LocaleControl.LanguageBuiltInType == LanguageControl.BuiltInType.KR)
                     {
                         if (this.productSmallImagePathKR == null)
                         {

@@ -39,7 +39,7 @@ namespace Quaretra
 
             // The target and every non-null material are preloaded under "CardLevelup" so the
             // popup opens with textures ready.
-            param.selectedCard.Preload("CardLevelup");
+            param.selectedCard.Preload("CardLevelup", true);
             for (int i = 0; i < param.materialCards.Count; i++)
             {
                 Card material = param.materialCards[i];
@@ -48,7 +48,7 @@ namespace Quaretra
                     continue;
                 }
 
-                if (material.Grade >= CardGrade.PREMIUM)
+                if (material.Grade >= CardGrade.S)
                 {
                     isNotice = true;
                 }
@@ -58,7 +58,7 @@ namespace Quaretra
                     isNotice = true;
                 }   
 
-                material.Preload("CardLevelup");
+                material.Preload("CardLevelup", true);
             }
             
             LoadingIndicator.Active();

@@ -48,7 +48,7 @@ namespace Quaretra
                     break;
                 }
 
-                if (sellCard.Grade >= CardGrade.PREMIUM)
+                if (sellCard.Grade >= CardGrade.S)
                 {
                     premium = true;
                     break;

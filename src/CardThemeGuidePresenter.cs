@@ -37,8 +37,8 @@ namespace Quaretra
             while (enumerator.MoveNext())
             {
                 var card = enumerator.Current.Value;
-                // Only Gold cards of this album are listed; every other card type is skipped.
-                if (card.AlbumCode == param.album.Data.Code && card.Type == CardType.Gold)
+                // Only Normal cards of this album are listed; every other card type is skipped.
+                if (card.AlbumCode == param.album.Data.Code && card.Type == CardType.Normal)
                 {
                     GuideInfo info;
 

@@ -1,4 +1,3 @@
-using Quaretra.Network.Api.Request;
 using UnityEngine.Events;
 
 namespace Quaretra
@@ -21,9 +20,9 @@ namespace Quaretra
             
             bool isNotice = false;
 
-            // Any material of SSR grade or higher, or a signed material, turns on the warning
+            // Any material of S grade or higher, or a signed material, turns on the warning
             // notice before it is consumed.
-            if (param.materialCard.Grade >= CardGrade.SSR)
+            if (param.materialCard.Grade >= CardGrade.S)
             {
                 isNotice = true;
             }

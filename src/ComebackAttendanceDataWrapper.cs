@@ -1,4 +1,3 @@
-using _Object.Reference;
 using Quaretra.Network.Model.Asset;
 using Quaretra.Network.Storage;
 using Ext;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Quaretra.Network.Model.Entity;
+using Ext;
 
 namespace Quaretra
 {
@@ -197,7 +198,7 @@ namespace Quaretra
                     StoreControl.BuySpecial(product, (StoreControl.IAP_RESULT result, int responseCode, List<RecentProvide> provideList, short[] events, string transactionId, string skuDetail, string purchaseData, string dataSignature) =>
                     {
                         LoadingIndicator.Complete();
-                        if (result == StoreControl.IAP_RESULT.SUCCESS)
+                        if (result == StoreControl.IAP_RESULT.Ok)
                         {
                             TrackingBusinessControl.SendProvideList(provideList,
                                 "Event",

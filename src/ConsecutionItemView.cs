@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections;
-using Ext.AssetManagement;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
 using Ext.String;

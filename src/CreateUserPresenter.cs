@@ -1,8 +1,5 @@
 namespace Quaretra {
-	using Ext.Advertising;
-	using Ext.Analysis;
-	using Ext.Defines;
-	using Ext.Palette;
+	using Ext.Unity3D;
 	using Mina.Util.Recording;
 	using Mina.Wrapper;
 	using UnityEngine;

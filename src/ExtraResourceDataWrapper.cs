@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Quaretra.Network.Storage;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
+using Ext.Unity3D.Cdn;
 using Quaretra.Network.Model.Asset;
 
 namespace Quaretra

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 
 using Facebook.Unity;
 
-using Unity.Tasks;
 
 namespace Quaretra
 {

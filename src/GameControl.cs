@@ -4,7 +4,7 @@ namespace Quaretra
     using UnityEngine;
     using Quaretra.Network.Model.Entity;
     using Quaretra.Network.Storage;
-    using Quaretra.Network.Client; // for NetworkHandler..
+    using static Quaretra.Network.Client; // for NetworkHandler..
     using Quaretra.Network.Command;
 
     public static class GameControl

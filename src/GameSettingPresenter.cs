@@ -1,9 +1,6 @@
 namespace Quaretra {
-	using Ext.Analysis;
-	using Ext.Defines;
 	using Ext.Event;
-	using Ext.Palette;
-	using Ext.Protection;
+	using Ext.Unity3D;
 	using Mina.Util.Recording;
 	using Mina.Wrapper;
 	using Network.Model.Entity;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Quaretra.Network.Storage;
 using Quaretra.Network.Model.Asset;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Ext;
 using Ext.Debugging;
 
@@ -179,7 +179,7 @@ namespace Quaretra
                 get 
                 {
                     // Korean uses the _kr image; every other language falls back to the _us image.
-                    if(SystemLanguage.Korean == LocaleControl.LanguageBuiltInType)
+                    if(Language.koKR == LocaleControl.LanguageBuiltInType)
                         {
                         if(null == productImagePathKR)
                             productImagePathKR = AssetPathControl.ToImagePath(data.productImageKR, AssetPathControl.PATH_FOLDER_IMAGE_STORE_HEADPHONE, Code.ToString(), "_kr");

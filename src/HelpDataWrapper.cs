@@ -5,7 +5,7 @@ using UnityEngine;
 using Ext.Unity3D;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Quaretra.Network.Model.Asset;
 using Ext.Debugging;
 
@@ -212,7 +212,7 @@ namespace Quaretra
             {
                 get
                 {
-                    if(SystemLanguage.Korean == LocaleControl.LanguageBuiltInType)
+                    if(Language.koKR == LocaleControl.LanguageBuiltInType)
                         {
                         // This lazy parse only runs if the constructor left the list null.
                         if(null == contentsListKR)
@@ -245,7 +245,7 @@ namespace Quaretra
             {
                 get
                 {
-                    if(SystemLanguage.Korean == LocaleControl.LanguageBuiltInType)
+                    if(Language.koKR == LocaleControl.LanguageBuiltInType)
                         {
                         // Paths are cached per language, so switching language later builds and
                         // returns the other set without registering it.

@@ -505,9 +505,9 @@ namespace Quaretra
 									int jDeltaTick = note.JudgeTick - note.TickCali;
 									float deltaSec = IngameView.Instance.Context.TickToSec(0 < jDeltaTick ? jDeltaTick : -jDeltaTick);
 
-									// Bad judgements and offsets beyond ±0.2 s are marked invalid
+									// Misses and offsets beyond ±0.2 s are marked invalid
 									// and get no timing popup.
-									if (note.Judge == IngameView.JUDGEMENT.Bad || (0.2f < deltaSec || -0.2f > deltaSec))
+									if (note.Judge == IngameView.JUDGEMENT.Miss || (0.2f < deltaSec || -0.2f > deltaSec))
 									{
 										syncNote.Invalid();
 									}

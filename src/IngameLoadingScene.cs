@@ -1,12 +1,11 @@
+using Mina;
 using Mina.Wrapper;
-using Datas;
 using Ext;
 using Ext.Async;
 using Ext.String;
 using Ext.Collection.AntiGC;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
-using Network.Request;
 using SEQ;
 using SEQ.Native;
 using System;
@@ -137,7 +136,7 @@ public partial class IngameLoadingScene : Scene {
     private void SetStateWaiting () {
         this.SetState(StateType.Waiting);
 
-        if ( GameControl.PlayMode == GameControl.PLAYMODE_TYPE.Single ) {
+        if ( GameControl.PlayMode == GameControl.PLAYMODE_TYPE.Game ) {
             MusicDataWrapper.Data musicData = GameControl.SelectedMusic;
 
             IngameLoadingView.Param param = new IngameLoadingView.Param();
@@ -183,9 +182,9 @@ public partial class IngameLoadingScene : Scene {
                 }
             }
 
-            if(isOK == true || GameControl.PlayMode != GameControl.PLAYMODE_TYPE.Single) {
+            if(isOK == true || GameControl.PlayMode != GameControl.PLAYMODE_TYPE.Game) {
                 Fade.Close();
-                Ext.Unity3D.LoadingIndicator.Complete();
+                LoadingIndicator.Complete();
 
                 this.SetStateLoadingAndNetwork();//원래 단계인 error 처리 가능 로딩 시작.
             }
@@ -200,7 +199,7 @@ public partial class IngameLoadingScene : Scene {
         this.sceneView.StartProgress();
 
         // Network
-        if ( GameControl.PlayMode != GameControl.PLAYMODE_TYPE.Single ) {
+        if ( GameControl.PlayMode != GameControl.PLAYMODE_TYPE.Game ) {
             this.isNetworkDone = true;
         }
         else {
@@ -216,7 +215,7 @@ public partial class IngameLoadingScene : Scene {
                     return;
                 }
                 isNetworkDone = true;
-            }, GameControl.PlayMode == GameControl.PLAYMODE_TYPE.Single && TutorialControl.IsCompleted);
+            }, GameControl.PlayMode == GameControl.PLAYMODE_TYPE.Game && TutorialControl.IsCompleted);
         }
 
         // Cancelled as soon as the active scene is no longer the loading scene, which stops the

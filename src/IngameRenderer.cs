@@ -1129,7 +1129,7 @@ namespace Quaretra
 					continue;
 				}
 				var touchTrack = TouchTracks[i];
-				if (IngameView.TrackInfo.TRACK_STATE.Release == state || IngameView.TrackInfo.TRACK_STATE.End == state || IngameView.TrackInfo.TRACK_STATE.Lost == state) {
+				if (IngameView.TrackInfo.TRACK_STATE.Idle == state || IngameView.TrackInfo.TRACK_STATE.End == state || IngameView.TrackInfo.TRACK_STATE.Lost == state) {
 					if (touchTrack.gameObject.activeSelf) {
 						// On release, a fully lit track plays its fade-out animation. A track
 						// already fading is left to hide automatically.

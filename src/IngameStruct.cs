@@ -1,7 +1,6 @@
 namespace Quaretra {
 using UnityEngine;
 using System.Text;
-using DLC;
 
 public class AudioSyncInfo
 {

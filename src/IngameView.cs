@@ -305,7 +305,7 @@ namespace Quaretra
                 // 라이프 감소
                 float cardVar = this.LifeGaugeMissPenalty * (CurrentLifeGaugeCardPoint * this.LifeGaugeCardPenalty) * 0.1f;
                 float penalty = Mathf.Max(1.0f, this.LifeGaugeMissPenalty + cardVar);
-                CurrentLifeGauge += penalty;
+                CurrentLifeGauge -= penalty;
                 CurrentLifeGauge = Mathf.Max(0, CurrentLifeGauge);
                 CurrentLifeGaugeNormalized = CurrentLifeGauge / GameControl.LifeGaugeMax;
 
@@ -935,7 +935,7 @@ namespace Quaretra
 			for(int i = 0,n = (int)JUDGEMENT.MaxNum; i < n; ++i) {
 				JudgementCount[i] = 0;
 			}
-            for (int i = 0; i < (int)SpecialNote.MaxNum; ++i)
+            for (int i = 0; i < SpecialNoteMax; ++i)
             {
                 SpecialNoteCount[i] = 0;
             }
@@ -1386,6 +1386,9 @@ namespace Quaretra
 							}
 							else {
 								isDone = sec > note.SecCali + SEC_JUDGEMENT_REAR;
+							}
+							if(isDone) {
+								OnMiss(note, tick, !isSeek);
 							}
 						}
 

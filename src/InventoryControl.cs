@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Threading;
 using Ext.Async;
 using Ext.Unity3D;
-using Ext.Unity3D.Download;
 
 namespace Quaretra
 {
@@ -509,10 +508,10 @@ namespace Quaretra
             IsNewMark = false;
 
             Ext.Unity3D.CoroutineTaskManager.AddTask(
-                FileControl.OnSaveTask(new CancellableSignal(() => !IsOpened), null, 1),
+                FileControl.OnSaveTask(new CancellableSignal(() => !IsOpened, null, 1),
                 AssetPathControl.INVENTORY_CACHE_PATH,
                 array,
-                callback
+                callback)
             );
         }
 
@@ -523,7 +522,7 @@ namespace Quaretra
         public static void CardLoadSync(System.Action callback = null)
         {
             Ext.Unity3D.CoroutineTaskManager.AddTask(
-                FileControl.OnLoadTask<List<long>>(new CancellableSignal(() => !IsOpened), null, 1), 
+                FileControl.OnLoadTask<List<long>>(new CancellableSignal(() => !IsOpened, null, 1), 
                 AssetPathControl.INVENTORY_CACHE_PATH, 
                 (List<long> array)=>
                 {
@@ -560,7 +559,7 @@ namespace Quaretra
                     {
                         callback();
                     }
-                });
+                }));
         }
 
         /// <summary>

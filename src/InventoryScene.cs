@@ -40,7 +40,7 @@ namespace Quaretra
 
     protected override void OnOpen()
     {
-      Capabilities.Add("topView");
+      Capabilities.Add("topView", null);
 
       Mina.Wrapper.BgmPlayer.PlaySingle(AssetPathControl.BGM_INVENTORY);
 

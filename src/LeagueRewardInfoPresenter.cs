@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Ext.Unity3D.Cdn;
 using UnityEngine;
 using UnityEngine.UI;
+using Mina.Wrapper;
 
 namespace Quaretra
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 using Ext;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Quaretra.Network.Storage;
 using Ext.Unity3D;
 using UnityEngine;
-using Ext.Unity3D.Cdn.WWWFile;
 using Quaretra.Network.Model.Asset;
 
 namespace Quaretra

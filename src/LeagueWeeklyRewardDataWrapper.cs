@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Quaretra.Network.Storage;
 using Quaretra.Network.Model.Asset;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Ext;
 using Newtonsoft.Json;
 using System;

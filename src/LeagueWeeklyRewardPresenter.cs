@@ -4,7 +4,6 @@ using Ext.Collection.AntiGC;
 using Ext.Unity3D.Cdn;
 using Ext.String;
 using Ext.Unity3D.UI;
-using Ext.Unity3D.UI.ScrollRect;
 
 using Quaretra.Network.Model.Entity;
 
@@ -143,8 +142,8 @@ namespace Quaretra
 					p.btnOkText = LocaleControl.GetString(6061, LocaleType.Button);
 					p.itemParam = GetRankingItemViewParam(ranking, true);
 					p.result = (reward.LeagueClass < reward.UpdateClass)
-						? LeagueWeeklyResultPopup.LeagueResult.Up
-						: LeagueWeeklyResultPopup.LeagueResult.Down;
+						? LeagueWeeklyResultPopup.LeagueResult.Promote
+						: LeagueWeeklyResultPopup.LeagueResult.Degrade;
 					p.currentLeagueParam = GetLeagueViewParam(reward.LeagueClass);
 					p.updateLeagueParam = GetLeagueViewParam(reward.UpdateClass);
 

@@ -1,6 +1,8 @@
 namespace Quaretra
 {
 	using UnityEngine;
+	using Ext.String;
+	using Ext.Unity3D;
 
 	public class LeagueWeeklyScene : Scene
 	{
@@ -16,7 +18,7 @@ namespace Quaretra
 
 		protected override void OnOpen()
 		{
-			Scene.Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 			// BGM
 			Mina.Wrapper.BgmPlayer.PlaySingle(AssetPathControl.BGM_MAIN, true);

@@ -17,7 +17,7 @@ namespace Quaretra
 
 		protected override void OnOpen()
 		{
-			Scene.Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 
 

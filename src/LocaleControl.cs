@@ -70,9 +70,9 @@ namespace Quaretra
 		
 		public static string GetString (long code, Language language)
 		{
-			if( LocaleDataStorage.IsOpened == true )
+			if( Storage<long, LocaleData>.IsOpened == true )
 			{
-				Quaretra.Network.Model.Asset.LocaleData localeData = LocaleDataStorage.Find(code);
+				Quaretra.Network.Model.Asset.LocaleData localeData = Storage<long, LocaleData>.Find(code);
 				if( localeData != null )
 				{
 					// Only koKR and enUS are handled; any other language falls through to an empty
@@ -127,9 +127,9 @@ namespace Quaretra
 			// Fetched on every call but never returned by this method.
 			string defaultNone = GetString(10001001L, language);
 			
-			if( PopupLocaleDataStorage.IsOpened == true )
+			if( Storage<long, PopupLocaleData>.IsOpened == true )
 			{
-				Quaretra.Network.Model.Asset.PopupLocaleData popupLocaleData = PopupLocaleDataStorage.Find(code);
+				Quaretra.Network.Model.Asset.PopupLocaleData popupLocaleData = Storage<long, PopupLocaleData>.Find(code);
 				if( popupLocaleData != null )
 				{
 					if( type == LocaleType.Icon )

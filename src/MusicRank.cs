@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using Quaretra.Network.Model.Entity;
-using Ext.Unity3D.Cdn.WWWFile;
 using Newtonsoft.Json;
 
 namespace Quaretra

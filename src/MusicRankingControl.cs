@@ -1,10 +1,10 @@
 using Quaretra;
-using Quaretra.Ext;
-using Quaretra.Ext.Async;
-using Quaretra.Ext.Unity3D;
-using Quaretra.Ext.Unity3D.Cdn;
+using Ext;
+using Ext.Async;
+using Ext.Unity3D;
+using Ext.Unity3D.Cdn;
 using Quaretra.Network;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 using Facebook.Unity;
@@ -185,7 +185,7 @@ namespace Quaretra
         {
             // The callback receives 1000 on success and -1000 on failure. A successful reply with
             // null data still gives 1000 and leaves both the map and the end time as they were.
-            GameCommand.getRankTopHundred( (NetworkHandler handle, MusicRanking rankingInfo)
+            GameCommand.getRankTopHundred( (NetworkHandler handle, Network.Model.Entity.MusicRanking rankingInfo)
             =>{
                 if( handle.isSucceed )
                 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Facebook.Unity;
-using Quaretra.Ext;
-using Quaretra.Ext.Async;
+using Ext;
+using Ext.Async;
 using Quaretra.Network;
 using Quaretra.Network.Model.Entity;
 using Quaretra.Network.Command;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Ext.State;
 using Ext.Event;
 using Mina.Wrapper;
 using Spine;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Ext.Unity3D.Cdn;
 using Ext.Unity3D.UI;
 using Ext.Unity3D;
-using Ext.Potal;
 using Ext;
 using Mina.Wrapper;
 

@@ -4,7 +4,7 @@
 using System;
 using Quaretra.Network.Model.Entity;
 using Ext;
-using Ext.Unity3D.Cdn.WWWFile;
+using static Ext.Unity3D.Cdn.WWWFile;
 using Newtonsoft.Json.Linq;
 
 namespace Quaretra {

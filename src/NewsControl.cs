@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Quaretra.Ext;
-using Quaretra.Ext.Async;
-using Quaretra.Ext.Debugging;
-using Quaretra.Ext.Unity3D;
-using Quaretra.Ext.Unity3D.Cdn;
+using Ext;
+using Ext.Async;
+using Ext.Debugging;
+using Ext.Unity3D;
+using Ext.Unity3D.Cdn;
 using Quaretra.Network;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Model.Entity;
 using Quaretra.Network.Command;
 
@@ -337,7 +337,7 @@ namespace Quaretra
 				{
 					// This is true when the image is built in or already downloaded.
 					return 
-						Quaretra.Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.IsBuiltIn( ImageUrlPath ) ||
+						Ext.Unity3D.Cdn.WWWFile_DownloadPathExternalInterface.IsBuiltIn( ImageUrlPath ) ||
 						WWWFile.DownloadPathExists( ImageUrlPath, null );
 				}
 			}

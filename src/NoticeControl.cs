@@ -1,4 +1,4 @@
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 using Ext;

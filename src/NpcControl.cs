@@ -1,20 +1,16 @@
-using Coroutine;
 using Quaretra;
 using Quaretra.Network.Model.Entity;
-using Quaretra.Scene;
-using Quaretra.TouchControl;
 using Ext;
 using Ext.Async;
 using Ext.Collection;
 using Ext.Debugging;
-using Ext.Sound;
 using Ext.Unity3D;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using Quaretra.Network.Command;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using UnityEngine.UI;
 
 namespace Quaretra

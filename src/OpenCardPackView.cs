@@ -9,8 +9,6 @@ namespace Quaretra {
 	using Ext.Async;
 	using Ext.String;
 	using System;
-	using Quaretra.InGame;
-	using Ext.DateTime;
 	using Ext.Unity3D.Cdn;
 
 	/// <summary>

@@ -10,6 +10,15 @@ namespace Quaretra
     /// </summary>
     public class PreloadControl
     {
+        /// <summary>
+        /// Group keys for profile images by where they are shown (LeagueWeeklyScene uses the same
+        /// "Ranking" key).
+        /// </summary>
+        public static class ProfileSizeType
+        {
+            public const string Ranking = "Ranking";
+        }
+
         private static Dictionary<string, List<WWWFile.DownloadPath>> cacheMap = new Dictionary<string, List<WWWFile.DownloadPath>>();
 
         public static void AddDownloadPath(string key, WWWFile.DownloadPath path)

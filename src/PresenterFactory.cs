@@ -50,7 +50,7 @@ namespace Quaretra
 		private static Dictionary<Type, IPresenter> cacheMap;
 
 
-		public static void Open(Type type, IPresenter.Param param = null, IPresenter.CompleteCallback callback = null)
+		public static IPresenter Open(Type type, IPresenter.Param param = null, IPresenter.CompleteCallback callback = null)
 		{
 			// 캐시에서 데이터를 가져옴.
 			var presenter = GetPresenter(type);
@@ -65,6 +65,7 @@ namespace Quaretra
 			// A cached presenter is opened again with the new param and callback, replacing the
 			// previous ones.
 			presenter.Open(param, callback);
+			return presenter;
 		}
 
 		public static void Clear()

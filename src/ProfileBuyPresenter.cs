@@ -1,6 +1,5 @@
 using Quaretra;
 using Quaretra.Network;
-using Quaretra.Network.Packet;
 using Ext;
 using Ext.String;
 using Ext.Unity3D.Cdn;

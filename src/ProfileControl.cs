@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Ext;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 
 namespace Quaretra

@@ -1,7 +1,7 @@
 namespace Quaretra
 {
-    using Ext.Data.Map;
     using Ext.String;
+    using Ext.Unity3D;
     using Mina.Control;
     using Mina.Extension;
     using Mina.Wrapper;
@@ -350,7 +350,7 @@ namespace Quaretra
                 }
 
                 // 최고스코어
-                if (statistics[i].Type == StatisticsType.OneSongHighestScore)
+                if (statistics[i].Type == StatisticsType.BestScore)
                 {
                     // A null album path is the sign that no song is recorded. Title and score then
                     // both show the same placeholder string.

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Ext.Format;
-using Ext.IO;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Ext;
 using Quaretra;
 using Quaretra.Network;
-using Quaretra.Network.Packet;
 using Ext.Unity3D.Cdn;
 using Quaretra.Network.Command;
 

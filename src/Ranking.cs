@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using Ext;
-using Ext.Unity3D.Cdn.WWWFile;
 
 namespace Quaretra
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Ext;
 using Ext.Async;
-using Ext.Encryption;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
 
@@ -292,9 +291,9 @@ namespace Quaretra
 			// The save is cancelled if the store is closed before the task runs.
 			CoroutineTaskManager.AddTask(
 				FileControl.OnSaveTask(
-					cancellableSignal : new CancellableSignal(() => !RecommendStoreDataWrapper.IsOpened),
+					signal : new CancellableSignal(() => !RecommendStoreDataWrapper.IsOpened),
 					path : AssetPathControl.STORE_CACHE_PATH,
-					data : dic,
+					obj : dic,
 					callback : callback));
 		}
 
@@ -302,7 +301,7 @@ namespace Quaretra
 		{
 			CoroutineTaskManager.AddTask(
 				FileControl.OnLoadTask<Dictionary<short, int>>(
-					cancellableSignal : new CancellableSignal(() => !RecommendStoreDataWrapper.IsOpened),
+					signal : new CancellableSignal(() => !RecommendStoreDataWrapper.IsOpened),
 					path : AssetPathControl.STORE_CACHE_PATH,
 					callback : delegate(Dictionary<short, int> map) {
 						// An offer is new when no saved file exists, its code is missing from the

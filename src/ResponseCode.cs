@@ -11,6 +11,7 @@ namespace Quaretra
         /// tested against OK, because 0 is not a code defined here.
         /// </summary>
         public const int OK                             =  1000;          // 작업성공
+        public const int Success                        =  OK;
         public const int EXCEPT                         = -1000;          // 예외발생
         #endregion
         #region Core Server
@@ -97,5 +98,40 @@ namespace Quaretra
 
         // IAP
         public const int IAP_EXCEPT                     = -33000;         // IAP 예외사항
+    }
+    /// <summary>
+    /// The other names the callers give the same codes; each carries its ResponseCode value.
+    /// </summary>
+    public static class Constant
+    {
+        public const int CODE_SUCCESS = ResponseCode.OK;
+        public const int CODE_FAIL = ResponseCode.EXCEPT;
+    }
+
+    public static class ERROR
+    {
+        public const int SUCCESS = ResponseCode.OK;
+    }
+
+    public static class NetworkException
+    {
+        public const int SUCCESS = ResponseCode.OK;
+        public const int NETWORK_EXCEPTION = ResponseCode.EXCEPT;
+    }
+
+    public enum NetworkCode
+    {
+        Success = ResponseCode.OK,
+        Error = ResponseCode.EXCEPT
+    }
+
+    public enum CommonResult
+    {
+        Success = ResponseCode.OK
+    }
+
+    public enum AchievementResult
+    {
+        FailureNotComplete = ResponseCode.NOT_ENOUGH_ACHIEVEMENT_TARGET_VALUE
     }
 }

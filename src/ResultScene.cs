@@ -3,7 +3,7 @@ using Ext.Unity3D;
 using Ext.Collection;
 using Ext.String;
 using Mina.Wrapper;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Model.Entity;
 using System.Collections.Generic;
 using System;
@@ -403,7 +403,7 @@ namespace Quaretra
 			GameControl.StageComplete(result => {
 				LoadingIndicator.Complete();
 
-				switch((ResponseCode)result)
+				switch(result)
 				{
 				case ResponseCode.Success:
 					StoreControl.ConditionIncrease(PrintSight.Result, ActionType.Entry);
@@ -813,7 +813,7 @@ namespace Quaretra
 			{
 				LoadingIndicator.Complete();
 
-				switch((ResponseCode)responseCode)
+				switch(responseCode)
 				{
 				case ResponseCode.Success:
 					SetStateLeagueRankingReversal();

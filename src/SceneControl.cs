@@ -1,3 +1,4 @@
+using Ext.Unity3D;
 /** 씬 호출 클래스 */
 namespace Quaretra {
 	/// <summary>

@@ -1,11 +1,10 @@
 using Ext;
 using Ext.Collection;
 using Ext.Event;
-using Ext.Format;
 using Ext.Unity3D;
 using Ext.Unity3D.Cdn;
 using Quaretra.Network.Command;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Model.Entity;
 using Quaretra.Network.Model.Protocol;
 using Newtonsoft.Json.Linq;

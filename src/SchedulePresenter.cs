@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Mina.Wrapper;
+using Ext.String;
 
 namespace Quaretra
 {

@@ -115,7 +115,7 @@ namespace Quaretra
                 bool condition_difficult = false;
 
                 // 진행 중인 스케줄일 경우
-                if (scheduleDisplayList[i].Status == Quaretra.Network.Model.Protocol.ScheduleStatus.PROGRESS)
+                if (scheduleDisplayList[i].Status == ScheduleStatus.PROGRESS)
                 {
                     // 미션별 분기 처리 시작
                     switch (scheduleDisplayList[i].Type)

@@ -12,7 +12,6 @@ using Mina.Wrapper;
 using Quaretra.Network;
 using Quaretra.Network.Model;
 using Quaretra.Network.Model.Entity;
-using Quaretra.Network.Model.RequestBody;
 
 
 namespace Quaretra
@@ -57,7 +56,7 @@ namespace Quaretra
 		// ========================================
 		protected override void OnOpen ()
 		{
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 			BgmPlayer.PlaySingle(AssetPathControl.BGM_SELECT_MUSIC);
 

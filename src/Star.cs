@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using Ext.Unity3D;
+using Ext.Unity3D.UI;
 
 namespace Quaretra
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Ext.Format;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 using Newtonsoft.Json.Linq;

@@ -4,6 +4,7 @@ namespace Quaretra
     using Ext;
     using Ext.Unity3D.Cdn;
     using Ext.Collection;
+    using Ext.Unity3D;
     using System.Collections.Generic;
 
     /// <summary>

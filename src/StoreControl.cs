@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Ext.Async;
 using Ext.String;
 using Ext.Unity3D;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 
@@ -150,7 +150,7 @@ namespace Quaretra
             {
                 // In the lobby, items for the tutorial sight are shown only during the first
                 // tutorial lobby. Every other scene besides Result uses None.
-                case SceneControl.SCENE_TYPE.Lobby: sight = (TutorialControl.isTutorialFisrtLobby) ? PrintSight.Tutorial : PrintSight.None;
+                case SceneControl.SCENE_TYPE.Lobby: sight = (TutorialControl.isTutorialFisrtLobby) ? PrintSight.TutorialLobby : PrintSight.None;
                     break;
                 case SceneControl.SCENE_TYPE.Result: sight = PrintSight.Result;
                     break;

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using Ext.Unity3D;
 
 namespace Quaretra
 {

@@ -5,8 +5,6 @@ using UnityEngine.UI;
 using Ext.Event;
 using Ext.String;
 using Ext.Unity3D.Cdn;
-using Quaretra.UI;
-using Quaretra.GameData;
 using Quaretra.Network.Model.Entity;
 
 namespace Quaretra
@@ -46,7 +44,7 @@ namespace Quaretra
 		List<StoreItem> Items;
 
 		protected override void OnOpen() {
-			Capabilities.Add("topView");
+			Capabilities.Add("topView", null);
 
 			Mina.Wrapper.BgmPlayer.PlaySingle(AssetPathControl.BGM_MAIN, true, 0.7f, true, true);
 
@@ -271,7 +269,7 @@ namespace Quaretra
 											++StoreControl.CountMap[data.Code];
 										}
 										TrackingBusinessControl.SendProvideList(provideList, "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "01_recommendStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "01_recommendStore", null, null, data.AnalyticsData, 1L);
 										switch (data.PaymentType)
 										{
 										case ItemCategory.PaidDiamond:
@@ -372,7 +370,7 @@ namespace Quaretra
 									if (responseCode == 1000)
 									{
 										TrackingBusinessControl.SendProvideList(provideList, "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "03_emeraldStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "03_emeraldStore", null, null, data.AnalyticsData, 1L);
 										TrackingControl.TrackEvent("01_economy", "08_useEmerald", "Event", "EmeraldStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 									}
 									DoBuyResult(responseCode, provideList);
@@ -446,7 +444,7 @@ namespace Quaretra
 									{
 										MissionControl.BuyCardPack();
 
-										TrackingControl.TrackEvent("03_store", "05_cardPackStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "05_cardPackStore", null, null, data.AnalyticsData, 1L);
 										switch (data.PaymentType)
 										{
 										case ItemCategory.PaidDiamond:
@@ -528,11 +526,11 @@ namespace Quaretra
 									// response code. Events returned by the server are recorded on
 									// the data before the tab is rebuilt, so the refreshed prices
 									// and images reflect them.
-									if (result == StoreControl.IAP_RESULT.OK)
+									if (result == StoreControl.IAP_RESULT.Ok)
 									{
 										data.OnPurchase(events);
 										TrackingBusinessControl.SendProvideList(provideList, isEvent ? "Normal" : "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "02_diamondStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "02_diamondStore", null, null, data.AnalyticsData, 1L);
 										TrackingControl.TrackPurchase(data.Sku, data.AnalyticsData, data.CurrencyCode, data.Price, data.Quantity, transactionId, skuDetail, purchaseData, dataSignature);
 										OnTabDiamond();
 									}
@@ -583,7 +581,7 @@ namespace Quaretra
 			                        if (responseCode == 1000)
 						    		{
 										TrackingBusinessControl.SendProvideList(provideList, data.EventCode, data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "04_rhythmPointStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "04_rhythmPointStore", null, null, data.AnalyticsData, 1L);
 					    				TrackingControl.TrackEvent("01_economy", "05_useDiamond", data.EventCode, "RhythmPointStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 						    		}
 						    		DoBuyResult(responseCode, provideList);
@@ -629,7 +627,7 @@ namespace Quaretra
 			                        if (responseCode == 1000)
 						    		{
 										TrackingBusinessControl.SendProvideList(provideList, data.EventCode, data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "06_headphoneStore", null, null, data.AnalyticsData);
+										TrackingControl.TrackEvent("03_store", "06_headphoneStore", null, null, data.AnalyticsData, 1L);
 										TrackingControl.TrackEvent("01_economy", "05_useDiamond", data.EventCode, "HeadphoneStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 						    		}
 						    		DoBuyResult(responseCode, provideList);

@@ -332,7 +332,7 @@ namespace Quaretra
                 if (itemParams != null && i < itemParams.Length)
                 {
                     item.Active();
-                    item.Refresh<DiamondStoreItem.Param>(itemParams[i]);
+                    item.Refresh(itemParams[i]);
 
                     // posY and itemHeight end up holding the values of the last active slot,
                     // measured from the slot's grandparent; if no slot is active, the caller's

@@ -15,6 +15,8 @@ namespace Quaretra {
 			SoundControl.Open();
 			SSP.Open();
 			SceneControl.Open();
+			GameControl.Open();
+			ResultControl.Open();
 
 			// 시간체크용 추가처리
 			SceneControl.ChangingListener = () => {

@@ -96,7 +96,7 @@ namespace Quaretra
                         int start2 = terms3.IndexOf("\n");
                         int length1 = termsText.Length / 3 + start1;
                         int length2 = termsText.Length / 3 + start1 + 1;
-                        int length3 = termsText.Length / 3 + start2 + 1;
+                        int length3 = termsText.Length / 3 + start2 - start1 - 1;
                         int length4 = length2 + length3 + 1;
                         int length5 = termsText.Length - length4;
 

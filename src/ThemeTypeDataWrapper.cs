@@ -2,7 +2,6 @@ namespace Quaretra
 {
 	using System.Collections.Generic;
 
-	using Ext.Database;
 	using Ext.Unity3D.Cdn;
 
 	using Quaretra.Network.Storage;

@@ -233,7 +233,7 @@ namespace Quaretra
             // If no asset version is installed, this is a first download and shows the Basic
             // layout. Otherwise it is an additional download.
             sceneView.ShowLoading((AssetControl.InstalledAssetVersion == 0)
-                ? TitleView.LoadingType.Basic : TitleView.LoadingType.Add);
+                ? TitleView.LoadingType.Download : TitleView.LoadingType.Updating);
             sceneView.StartLoadingGauge();
 
             sceneView.Tip.Setup(0,
@@ -463,7 +463,7 @@ namespace Quaretra
                     SetStateOpenScene(SceneControl.SCENE_TYPE.Lobby);
                 });
             }
-            else if(TutorialControl.Step < TutorialControl.TutorialStep.ProleProfile) {
+            else if(TutorialControl.Step < TutorialStep.ProleProfile) {
 
                 PresenterFactory.Open(PresenterFactory.Type.TutorialProfile, null, (result) =>
                 {
@@ -485,7 +485,7 @@ namespace Quaretra
 
                 });
             }
-            else if(TutorialControl.Step < TutorialControl.TutorialStep.LeaderSkill) {
+            else if(TutorialControl.Step < TutorialStep.LeaderSkill) {
 
                 PresenterFactory.Open(PresenterFactory.Type.TutorialSkip, null, (result2) =>
                 {

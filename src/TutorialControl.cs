@@ -5,7 +5,7 @@ namespace Quaretra {
     using Quaretra.Network.Model.Entity;
     using Quaretra.Network.Command;
     using Quaretra.Network.Storage;
-    using Quaretra.Network.Client;
+    using static Quaretra.Network.Client;
 
     /// <summary>
     /// Holds the tutorial step on the signed-in player, so every read and write goes through

@@ -5,7 +5,6 @@ using System;
 using Ext.Unity3D.Cdn;
 using Ext.Collection;
 using Ext.Unity3D;
-using Ext.Option;
 using Mina.Wrapper;
 
 namespace Quaretra

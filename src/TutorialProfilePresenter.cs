@@ -1,7 +1,7 @@
 using Ext.String;
 using Mina.Wrapper;
 using System.Collections.Generic;
-using Quaretra.Network.Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Command;
 
 namespace Quaretra

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Mina.Extension;
 using Ext.String;
-using Ext.Coroutine;
 using Ext.Unity3D.Cdn;
 
 namespace Quaretra

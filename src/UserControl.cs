@@ -5,7 +5,7 @@ namespace Quaretra
     using Ext.Event;
     using Ext.Unity3D.Cdn;
     using System.Collections.Generic;
-    using Quaretra.Network.Client;
+    using static Quaretra.Network.Client;
     using Quaretra.Network.Model.Entity;
     using Quaretra.Network.Command;
     using Quaretra.Network.Storage;

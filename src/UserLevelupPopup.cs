@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Mina.Extension;
-using Ext.Coroutine;
 using Ext.String;
 using Ext.Unity3D;
 using Ext.Unity3D.UI;

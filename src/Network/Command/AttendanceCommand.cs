@@ -58,10 +58,13 @@ namespace Quaretra.Network.Command
                 ComebackStatus comebackStatus = null;
                 List<RecentProvide> data = null;
 
-                // The success branch parses nothing, so the callback always gets null status and
-                // null rewards, even on success; callers must read handle.response directly.
+                // The result holds the comeback status (null when none is running) and the rewards
+                // taken today.
                 if (handle.isSucceed && handle.response.result != null)
                 {
+                    JObject result = (JObject)handle.response.result;
+                    comebackStatus = result["comebackStatus"]?.ToObject<ComebackStatus>();
+                    data = result["recentProvidedList"]?.ToObject<List<RecentProvide>>();
                 }
 
                 if (callback != null) callback(handle, comebackStatus, data);

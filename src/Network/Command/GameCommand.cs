@@ -4,7 +4,7 @@ using Quaretra.Network;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 using Quaretra.Network.Storage;
-using Client = Quaretra.Client;
+using Client = Quaretra.Network.Client;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -2,7 +2,7 @@ using System;
 using Quaretra.Network;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
-using Client = Quaretra.Client;
+using Client = Quaretra.Network.Client;
 
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

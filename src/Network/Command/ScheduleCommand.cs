@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Quaretra.Network;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
-using Client = Quaretra.Client;
+using Client = Quaretra.Network.Client;
 using Quaretra.Network.Storage;
 
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Client;
+using static Quaretra.Network.Client;
 using Quaretra.Network.Model.Entity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using Tapjoy;
 using TapjoyUnity;
 using TapjoyUnity.Internal.UnityCompat;
 

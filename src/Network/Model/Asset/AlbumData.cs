@@ -1,4 +1,4 @@
-using Quaretra.Ext;
+using Ext;
 using Newtonsoft.Json;
 
 namespace Quaretra.Network.Model.Asset

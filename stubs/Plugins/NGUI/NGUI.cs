@@ -1,0 +1,121 @@
+// Stand-in for the NGUI plug-in types the in-game scene uses (global namespace, as in NGUI):
+// they keep what is set on them and draw nothing.
+using UnityEngine;
+
+public class UIAtlas : MonoBehaviour
+{
+	[System.Serializable]
+	public class Sprite
+	{
+		public string name;
+		public Rect outer;
+		public Rect inner;
+	}
+
+	public System.Collections.Generic.List<Sprite> spriteList = new System.Collections.Generic.List<Sprite>();
+	public Texture texture;
+
+	public Sprite GetSprite(string name)
+	{
+		return spriteList.Find(s => s.name == name);
+	}
+}
+
+public class UIWidget : MonoBehaviour
+{
+	public Color color = Color.white;
+	public bool isChanged;
+
+	public float alpha {
+		get { return color.a; }
+		set { color.a = value; isChanged = true; }
+	}
+
+	public virtual void MakePixelPerfect()
+	{
+		isChanged = true;
+	}
+}
+
+public class UISprite : UIWidget
+{
+	public UIAtlas atlas;
+	public UIAtlas.Sprite sprite;
+
+	public override void MakePixelPerfect()
+	{
+		// The size of the sprite's outer rect, in pixels.
+		if (null != sprite) transform.localScale = new Vector3(sprite.outer.width, sprite.outer.height, 1f);
+		isChanged = true;
+	}
+}
+
+public class UITexture : UIWidget
+{
+	public Texture mainTexture;
+}
+
+public class UIPanel : MonoBehaviour
+{
+	public int RefreshCount { get; private set; }
+	public UIRoot Root { get; private set; }
+
+	public void Refresh()
+	{
+		++RefreshCount;
+	}
+
+	/** Looks up the root again, after the panel was moved under another one. */
+	public void ResetRoot()
+	{
+		Root = GetComponentInParent<UIRoot>();
+	}
+}
+
+public class UIRoot : MonoBehaviour
+{
+}
+
+public class UICamera : MonoBehaviour
+{
+	public static bool EnableProcessTouch = true;
+	public static bool EnableProcessOthers = true;
+}
+
+public class UIButton : MonoBehaviour
+{
+	public bool isEnabled = true;
+	public bool IsPressed { get; private set; }
+
+	public GameObject CachedGameObject { get { return gameObject; } }
+
+	public void PressColor(bool isPressed)
+	{
+		IsPressed = isPressed;
+	}
+}
+
+/** A button hit area in NGUI local coordinates, tested by code. */
+public class UIButtonCode : MonoBehaviour
+{
+	public Rect rect;
+}
+
+public class UINumber : MonoBehaviour
+{
+	public uint Value;
+	public int SelectedSign;
+	public bool IsInit { get; private set; }
+
+	public GameObject gameObjectCache { get { return gameObject; } }
+
+	public void Init()
+	{
+		IsInit = true;
+	}
+
+	public void ForceSetValue(uint value)
+	{
+		Value = value;
+	}
+}

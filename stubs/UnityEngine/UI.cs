@@ -1,0 +1,246 @@
+// Stands in for the Unity engine: the UI components. Nothing is drawn; each keeps its values, fires its events when
+// a value changes, and sizes itself plainly where a layout asks for it.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI {
+	public abstract class Graphic : UIBehaviour {
+		public virtual Color color { get; set; } = Color.white;
+		public virtual Material material { get; set; }
+		public bool raycastTarget { get; set; } = true;
+		public RectTransform rectTransform { get { return (RectTransform)transform; } }
+		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
+		public virtual void SetNativeSize() { }
+		public virtual void SetAllDirty() { }
+		public virtual void SetVerticesDirty() { }
+		public virtual void SetLayoutDirty() { }
+
+		// Moves the renderer's alpha to the target over the duration (at once when the object is inactive).
+		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) {
+			if (fade != null) StopCoroutine(fade);
+			fade = null;
+			if (duration <= 0f || !isActiveAndEnabled) canvasRenderer.SetAlpha(alpha);
+			else fade = StartCoroutine(Fade(canvasRenderer.GetAlpha(), alpha, duration, ignoreTimeScale));
+		}
+		Coroutine fade;
+		IEnumerator Fade(float from, float to, float duration, bool unscaled) {
+			for (float t = 0f; t < duration; t += unscaled ? Time.unscaledDeltaTime : Time.deltaTime) {
+				canvasRenderer.SetAlpha(Mathf.Lerp(from, to, t / duration));
+				yield return null;
+			}
+			canvasRenderer.SetAlpha(to);
+		}
+	}
+	public abstract class MaskableGraphic : Graphic {
+		public bool maskable { get; set; } = true;
+	}
+
+	public class Text : MaskableGraphic {
+		public virtual string text { get; set; } = "";
+		public int fontSize { get; set; } = 14;
+		public float lineSpacing { get; set; } = 1f;
+		public TextAnchor alignment { get; set; }
+		public bool supportRichText { get; set; } = true;
+		// No font here: each character counts half the font size wide, each line the font size high.
+		public virtual float preferredWidth { get { return (text ?? "").Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
+		public virtual float preferredHeight { get { return (text ?? "").Split('\n').Length * fontSize * lineSpacing; } }
+	}
+
+	public class Image : MaskableGraphic {
+		public enum Type { Simple, Sliced, Tiled, Filled }
+		public Sprite sprite { get; set; }
+		public Sprite overrideSprite { get { return overrideValue ?? sprite; } set { overrideValue = value; } }
+		Sprite overrideValue;
+		public Type type { get; set; }
+		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
+		float fill = 1f;
+		public bool preserveAspect { get; set; }
+		public override void SetNativeSize() {
+			var t = overrideSprite ? overrideSprite.texture : null;
+			if (t) rectTransform.sizeDelta = new Vector2(t.width, t.height);
+		}
+	}
+
+	public class RawImage : MaskableGraphic {
+		public Texture texture { get; set; }
+		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
+		public override void SetNativeSize() {
+			if (texture) rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
+		}
+	}
+
+	public class Selectable : UIBehaviour {
+		public bool interactable { get; set; } = true;
+		public Graphic targetGraphic { get; set; }
+		public virtual bool IsInteractable() { return interactable; }
+	}
+
+	public class Button : Selectable, IPointerClickHandler {
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
+	}
+
+	public class Toggle : Selectable, IPointerClickHandler {
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+		public Graphic graphic { get; set; }
+		bool on;
+		ToggleGroup groupValue;
+		public ToggleGroup group {
+			get { return groupValue; }
+			set {
+				groupValue?.toggles.Remove(this);
+				groupValue = value;
+				if (value == null) return;
+				value.toggles.Add(this);
+				if (on) value.NotifyToggleOn(this);
+			}
+		}
+		public bool isOn {
+			get { return on; }
+			set {
+				if (on == value) return;
+				if (!value && groupValue != null && !groupValue.allowSwitchOff && !groupValue.toggles.Any(t => t != this && t.on)) return;
+				on = value;
+				if (value) groupValue?.NotifyToggleOn(this);
+				onValueChanged.Invoke(value);
+			}
+		}
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
+		internal override void AfterCopy() { base.AfterCopy(); var g = groupValue; groupValue = null; group = g; }
+	}
+
+	public class ToggleGroup : UIBehaviour {
+		internal readonly List<Toggle> toggles = new List<Toggle>();
+		public bool allowSwitchOff { get; set; }
+		internal void NotifyToggleOn(Toggle toggle) {
+			foreach (var t in toggles.ToArray()) if (t != toggle && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; }
+		}
+		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
+		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
+		public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
+	}
+
+	public class InputField : Selectable {
+		public class OnChangeEvent : UnityEvent<string> { }
+		public class SubmitEvent : UnityEvent<string> { }
+		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
+		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+		public Graphic placeholder { get; set; }
+		public Text textComponent { get; set; }
+		public int characterLimit { get; set; }
+		string value = "";
+		public string text {
+			get { return value; }
+			set {
+				var v = value ?? "";
+				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
+				if (v == this.value) return;
+				this.value = v;
+				if (textComponent) textComponent.text = v;
+				onValueChanged.Invoke(v);
+			}
+		}
+	}
+
+	public class Scrollbar : Selectable {
+		public class ScrollEvent : UnityEvent<float> { }
+		public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+		public float size { get; set; } = 0.2f;
+		float v;
+		public float value { get { return v; } set { value = Mathf.Clamp01(value); if (v == value) return; v = value; onValueChanged.Invoke(value); } }
+	}
+
+	// Scrolling moves the content inside the viewport; the normalized positions are worked out from their rectangles.
+	public class ScrollRect : UIBehaviour {
+		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public class ScrollRectEvent : UnityEvent<Vector2> { }
+		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+		public RectTransform content { get; set; }
+		public RectTransform viewport { get; set; }
+		public bool horizontal { get; set; } = true;
+		public bool vertical { get; set; } = true;
+		public MovementType movementType { get; set; } = MovementType.Elastic;
+		public bool inertia { get; set; } = true;
+		public Vector2 velocity { get; set; }
+		public Scrollbar horizontalScrollbar { get; set; }
+		public Scrollbar verticalScrollbar { get; set; }
+		public void StopMovement() { velocity = Vector2.zero; }
+
+		RectTransform View { get { return viewport ? viewport : (RectTransform)transform; } }
+		float GetNormalized(int axis) {
+			if (!content) return 0f;
+			float viewMin = View.rect.xMin, viewSize = View.rect.width, cMin = content.localPosition.x + content.rect.xMin, cSize = content.rect.width;
+			if (axis == 1) { viewMin = View.rect.yMin; viewSize = View.rect.height; cMin = content.localPosition.y + content.rect.yMin; cSize = content.rect.height; }
+			float hidden = cSize - viewSize;
+			return hidden > 0f ? (viewMin - cMin) / hidden : (viewMin > cMin ? 1f : 0f);
+		}
+		void SetNormalized(int axis, float value) {
+			if (!content) return;
+			var r = content.rect;
+			float hidden = axis == 0 ? r.width - View.rect.width : r.height - View.rect.height;
+			float min = (axis == 0 ? View.rect.xMin - r.xMin : View.rect.yMin - r.yMin) - value * Mathf.Max(hidden, 0f);
+			var p = content.localPosition;
+			if (axis == 0) p.x = min; else p.y = min;
+			if (content.localPosition == p) return;
+			content.localPosition = p;
+			if (axis == 0 && horizontalScrollbar) horizontalScrollbar.value = value;
+			if (axis == 1 && verticalScrollbar) verticalScrollbar.value = value;
+			onValueChanged.Invoke(normalizedPosition);
+		}
+		public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(0, value); } }
+		public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(1, value); } }
+		public Vector2 normalizedPosition {
+			get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
+			set { SetNormalized(0, value.x); SetNormalized(1, value.y); }
+		}
+	}
+
+	public class LayoutElement : UIBehaviour {
+		public bool ignoreLayout { get; set; }
+		public float minWidth { get; set; } = -1f;
+		public float minHeight { get; set; } = -1f;
+		public float preferredWidth { get; set; } = -1f;
+		public float preferredHeight { get; set; } = -1f;
+		public float flexibleWidth { get; set; } = -1f;
+		public float flexibleHeight { get; set; } = -1f;
+	}
+
+	// Sizes its rectangle to the preferred size that a LayoutElement or Text on the same object gives.
+	public class ContentSizeFitter : UIBehaviour {
+		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public FitMode horizontalFit { get; set; }
+		public FitMode verticalFit { get; set; }
+		float Preferred(int axis) {
+			var le = GetComponent<LayoutElement>();
+			float p = le ? (axis == 0 ? le.preferredWidth : le.preferredHeight) : -1f;
+			var t = GetComponent<Text>();
+			if (p < 0 && t) p = axis == 0 ? t.preferredWidth : t.preferredHeight;
+			return p;
+		}
+		void Fit(int axis, FitMode mode) {
+			if (mode != FitMode.PreferredSize) return;
+			float p = Preferred(axis);
+			if (p < 0) return;
+			var rt = (RectTransform)transform;
+			var s = rt.sizeDelta;
+			if (axis == 0) s.x = p; else s.y = p;
+			rt.sizeDelta = s;
+		}
+		public virtual void SetLayoutHorizontal() { Fit(0, horizontalFit); }
+		public virtual void SetLayoutVertical() { Fit(1, verticalFit); }
+	}
+
+	public class CanvasScaler : UIBehaviour {
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+		public ScaleMode uiScaleMode { get; set; }
+		public ScreenMatchMode screenMatchMode { get; set; }
+		public float matchWidthOrHeight { get; set; }
+		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+	}
+}
