@@ -1,0 +1,50 @@
+// The shared helper of the tests: the server stand-in on a free loopback port, the cipher setting that
+// the Sysb stand-in and the server read, the manifest address pointed at it, and a frame pump.
+using System;
+using Xunit;
+
+// The game keeps static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Quaretra.Tests
+{
+	public sealed class TestServer : IDisposable
+	{
+		public const string Key = "0123456789abcdef0123456789abcdef";   // a test key: 32 bytes for AES-256
+
+		public GameServer.Server Server { get; private set; }
+		readonly string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "quaretra-test-" + Guid.NewGuid().ToString("N"));
+
+		public TestServer()
+		{
+			Environment.SetEnvironmentVariable("SYSB_STRING_7145493", Key);
+			// A fresh device for each test: PlayerPrefs and the download cache start empty.
+			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", System.IO.Path.Combine(dir, "persistent"));
+			Environment.SetEnvironmentVariable("UNITY_TEMPORARY_CACHE_PATH", System.IO.Path.Combine(dir, "cache"));
+			GameServer.Server.Verbose = false;
+			Server = new GameServer.Server();
+			Server.Start(0);
+			NetworkControl.ManifestAddress = Server.BaseAddress;
+		}
+
+		/// <summary>Runs engine frames until the condition holds or the frame limit is reached; true if it held.</summary>
+		public static bool Pump(Func<bool> until, int maxFrames = 1000)
+		{
+			for (int i = 0; i < maxFrames; i++)
+			{
+				if (until()) return true;
+				UnityEngine.Player.RunFrame();
+				System.Threading.Thread.Sleep(5);
+			}
+			return until();
+		}
+
+		public void Dispose()
+		{
+			Quaretra.Network.Client.instance.stopAll();   // its request loop dies with the engine objects
+			Server.Stop();
+			UnityEngine.Player.Reset();
+			try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+		}
+	}
+}
