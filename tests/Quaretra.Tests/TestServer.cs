@@ -39,6 +39,33 @@ namespace Quaretra.Tests
 			return until();
 		}
 
+		/// <summary>Starts the game as the host does (the "Application" object with Startup) and waits for the server check.</summary>
+		public void StartGame()
+		{
+			new UnityEngine.GameObject("Application").AddComponent<Startup>();
+			Assert.True(Pump(() => NetworkControl.IsDone), "server check");
+		}
+
+		/// <summary>StartGame, the asset data as TitleScene loads it, then a new guest account signed up and logged in.</summary>
+		public void Login(string nickname = "tester")
+		{
+			StartGame();
+			AssetControl.Open(false);
+			Assert.True(Pump(() => AssetControl.State == AssetControl.STATE.Done || AssetControl.State == AssetControl.STATE.Except, 3000), "asset load");
+			Assert.Equal(AssetControl.STATE.Done, AssetControl.State);
+			// The guest path of the sign-up presenter (CreateUserPresenter.OnClickedSelectLogin).
+			AccountControl.AllSignOut(PlatformChannel.GUEST);
+			AccountControl.SignIn(PlatformChannel.GUEST, false, ok => AccountControl.TempChannel = PlatformChannel.GUEST);
+			int code = 0;
+			LoginControl.SignUp(0, nickname, 0, c => code = c);
+			Assert.True(Pump(() => code != 0), "sign-up");
+			Assert.Equal(1000, code);
+			code = 0;
+			LoginControl.LoginAuto((c, list) => code = c);
+			Assert.True(Pump(() => code != 0, 3000), "login");
+			Assert.Equal(1000, code);
+		}
+
 		public void Dispose()
 		{
 			Quaretra.Network.Client.instance.stopAll();   // its request loop dies with the engine objects
