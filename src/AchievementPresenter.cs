@@ -4,7 +4,6 @@ namespace Quaretra
 	using System.Collections.Generic;
 
 	using UnityEngine;
-	using Ext.Unity3D;
 
 
 	/// <summary>

@@ -1,5 +1,4 @@
 namespace Quaretra {
-	using Ext.Unity3D;
 	using Mina.Util.Recording;
 	using Mina.Wrapper;
 	using UnityEngine;

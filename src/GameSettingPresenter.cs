@@ -1,6 +1,5 @@
 namespace Quaretra {
 	using Ext.Event;
-	using Ext.Unity3D;
 	using Mina.Util.Recording;
 	using Mina.Wrapper;
 	using Network.Model.Entity;

@@ -2,7 +2,6 @@ namespace Quaretra
 {
 	using UnityEngine;
 	using Ext.String;
-	using Ext.Unity3D;
 
 	public class LeagueWeeklyScene : Scene
 	{

@@ -1,7 +1,6 @@
 namespace Quaretra
 {
     using Ext.String;
-    using Ext.Unity3D;
     using Mina.Control;
     using Mina.Extension;
     using Mina.Wrapper;

@@ -4,7 +4,6 @@ namespace Quaretra
     using Ext;
     using Ext.Unity3D.Cdn;
     using Ext.Collection;
-    using Ext.Unity3D;
     using System.Collections.Generic;
 
     /// <summary>
