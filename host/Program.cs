@@ -27,7 +27,7 @@ public static class Program
 			UnityEngine.Player.RunFrame();
 			Thread.Sleep(16);
 		}
-		Console.WriteLine("[host] stopped after the frame loop");
+		Console.WriteLine("[host] stopped after the frame loop: NetworkControl.State " + Quaretra.NetworkControl.State + ", SceneControl.SceneId " + Quaretra.SceneControl.SceneId);
 		return 0;
 	}
 }

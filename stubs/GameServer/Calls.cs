@@ -130,7 +130,7 @@ namespace GameServer
 				AttendanceInfo();
 				var a = (JObject)st["attendance"];
 				var days = (JArray)a["days"];
-				if (days.Any(x => (int)x == now.Day)) throw new ApiError(NotNow, "already checked today");
+				if (days.Any(x => (int)x == now.Day)) throw new ApiError(-12009, "already checked today");   // the code AttendancePresenter.TakeReward reads
 				days.Add(now.Day);
 				int count = (int)a["consecutiveCount"] + 1;
 				a["consecutiveCount"] = count;
@@ -267,7 +267,17 @@ namespace GameServer
 				return new JObject { ["sessionID"] = sessionId };
 			};
 			d["Game.stageComplete"] = c => StageComplete(c);
-			d["Game.tutorialStepComplete"] = c => { User["tutorialStep"] = c.Int(0); return new JArray(); };
+			d["Game.tutorialStepComplete"] = c =>
+			{
+				// The step is recorded; a step reached for the first time gives its rewards (seed "tutorialRewards": step -> [{item, quantity}]).
+				int step = c.Int(0);
+				var list = new JArray();
+				if (step > (int)User["tutorialStep"])
+					foreach (JObject r in (st["tutorialRewards"]?[step.ToString()] as JArray ?? new JArray()).Children<JObject>())
+						list.Add(GiveItem((long)r["item"], (int)r["quantity"], "tutorial"));
+				User["tutorialStep"] = step;
+				return list;
+			};
 			d["Game.getRank"] = c => MusicRanking(c.Int(0), c.Int(1), 100);
 			d["Game.getRankTopHundred"] = c => MusicRanking(c.Int(0), c.Int(1), 100);
 			d["Game.getRankTopNMe"] = c =>
@@ -344,6 +354,7 @@ namespace GameServer
 				if (a == null || (bool)a["isComplete"]) throw new ApiError(-14002, "no open achievement " + code);
 				var row = Row("amd", code);
 				var reward = new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "achievement"));
+				a["value"] = Math.Max((long)a["value"], (long)row["value"]);   // claimed: its value reached the target
 				// The chain goes on at the linked achievement; the last one stays complete.
 				long link = (long)row["achievementLink"];
 				if (link > 0 && link != code && Table("amd").Any(r => (long)r["code"] == link)) { a["achievementCode"] = link; a["isLast"] = !Table("amd").Any(r => (long)r["code"] == (long)Row("amd", link)["achievementLink"] && (long)r["code"] != link); }

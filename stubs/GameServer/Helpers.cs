@@ -84,7 +84,7 @@ namespace GameServer
 		}
 
 		/// <summary>Records a finished stage of the started session: best score, grade by the miss rate against the
-		/// music's star limits (as IngameScene rates it), play count, statistics and the week's league scores.</summary>
+		/// music's star limits (as IngameScene rates it), play count, statistics, the week's league scores and the music's reward.</summary>
 		private JToken StageComplete(Call c)
 		{
 			if (sessionId == 0 || c.Long(0) != sessionId) throw new ApiError(NotFound, "no such stage session");
@@ -110,7 +110,8 @@ namespace GameServer
 			var week = (JObject)(st["leagueScores"] ?? (st["leagueScores"] = new JObject()));
 			string key = sessionMusic.ToString();
 			week[key] = Math.Max(week[key] == null ? 0 : (int)week[key], score);
-			return new JArray();
+			// The music row's item column names what a cleared stage gives.
+			return music["item"] == null ? new JArray() : new JArray(GiveItem((long)music["item"], (int)music["rewardQuantity"], "stageComplete"));
 		}
 
 		/// <summary>The rows of one music and difficulty: the seeded other players and this player's best score,

@@ -38,6 +38,8 @@ namespace GameServer
 		private readonly object sync = new object();
 
 		public int Port { get; private set; }
+		/// <summary>The name (clazz.method) of every API call received, in order: tests read it to see what was sent.</summary>
+		public readonly System.Collections.Concurrent.ConcurrentQueue<string> CallLog = new System.Collections.Concurrent.ConcurrentQueue<string>();
 		public string DataDir { get; private set; }
 
 		public Server(string dataDir = null)
@@ -228,6 +230,7 @@ namespace GameServer
 				try { packet = JObject.Parse(Decrypt(iv, body)); }
 				catch (Exception e) when (!(e is InvalidOperationException)) { throw new ApiError(BadRequest, "unreadable body: " + e.Message); }
 				name = (string)packet["clazz"] + "." + (string)packet["method"];
+				CallLog.Enqueue(name);
 				var paramz = packet["paramz"] as JArray ?? new JArray();
 				Func<Call, JToken> handler;
 				if (!calls.TryGetValue(name, out handler)) throw new ApiError(UnknownCall, "unknown call " + name);

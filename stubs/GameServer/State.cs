@@ -30,6 +30,11 @@ namespace GameServer
 			loggedIn = false;
 		}
 
+		/// <summary>A copy of the player's state (the shape of data/player.json), for tests to compare with.</summary>
+		public JObject Snapshot() { lock (sync) return (JObject)st.DeepClone(); }
+		/// <summary>The session id of the stage now open (0 when none is).</summary>
+		public long SessionId { get { return sessionId; } }
+
 		private static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
 
 		/// <summary>An asset table as the client downloads it (data/asset/&lt;key&gt;.bin: a JSON array of rows).</summary>

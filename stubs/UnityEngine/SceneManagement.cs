@@ -73,6 +73,7 @@ namespace UnityEngine.SceneManagement {
 		}
 
 		static AsyncOperation Queue(string name, int buildIndex, LoadSceneMode mode) {
+			Debug.Log("[engine] LoadSceneAsync " + (name.Length > 0 ? name : "#" + buildIndex));
 			var op = new AsyncOperation();
 			loads.Add(new Load { op = op, name = name, buildIndex = buildIndex, mode = mode, frame = Time.frameCount });
 			return op;
@@ -99,6 +100,7 @@ namespace UnityEngine.SceneManagement {
 					activeSceneChanged?.Invoke(old, new Scene(entry.handle));
 				} else Add(entry);
 				l.op.Complete();
+				Debug.Log("[engine] scene loaded " + (l.name.Length > 0 ? l.name : "#" + l.buildIndex));
 				sceneLoaded?.Invoke(new Scene(entry.handle), l.mode);
 			}
 		}

@@ -63,8 +63,8 @@ namespace Quaretra.Network.Command
                 if (handle.isSucceed && handle.response.result != null)
                 {
                     JObject result = (JObject)handle.response.result;
-                    comebackStatus = result["comebackStatus"]?.ToObject<ComebackStatus>();
-                    data = result["recentProvidedList"]?.ToObject<List<RecentProvide>>();
+                    comebackStatus = result["comebackStatus"].ToObject<ComebackStatus>();
+                    data = result["recentProvidedList"].ToObject<List<RecentProvide>>();
                 }
 
                 if (callback != null) callback(handle, comebackStatus, data);

@@ -1,0 +1,94 @@
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Quaretra.Tests
+{
+	public class LoginTests
+	{
+		[Fact]
+		public void GuestSignUpAndLoginOpenThePlayerTheServerHolds()
+		{
+			using (var s = new TestServer())
+			{
+				s.Login("rookie");
+				JObject st = s.Server.Snapshot();
+				JToken u = st["user"];
+
+				// Every step of the chain went to the server, in order; a new player (tutorial not done,
+				// no promotion, guest) skips the level-up missions, the SNS link and the league.
+				var log = s.Server.CallLog.SkipWhile(n => n != "Account.createAuthentication").ToArray();
+				Assert.Equal(new[] {
+					"Account.createAuthentication", "Account.createAccount", "Account.login", "MyRoom.getAchievements",
+					"Schedule.getScheduleData", "CardInventory.getCardList", "Game.getStageStatus", "Account.getBuyProfileImage",
+					"CardBook.getList", "Store.getBuyCount", "Store.getPopupStoreBuyCount", "Store.getPurchaseEvent",
+					"Promotion.getNoticePopupData" }, log);
+
+				// The player is the one createAccount made, with its nickname, currencies and cards.
+				Assert.True(UserControl.IsOpened);
+				Assert.Equal("rookie", UserControl.Nickname);
+				Assert.Equal((string)u["nickname"], UserControl.Nickname);
+				Assert.Equal((long)u["objectId"], UserControl.ObjectId);
+				Assert.Equal((int)u["diamond"] + (int)u["freeDiamond"], UserControl.Diamond);
+				Assert.Equal((int)u["freeDiamond"], UserControl.FreeDiamond);
+				Assert.Equal((int)u["ruby"] + (int)u["freeRuby"], UserControl.Ruby);
+				Assert.Equal((int)u["rhythmPoint"] + (int)u["freeRhythmPoint"], UserControl.RhythmPoint);
+				Assert.Equal((int)u["nicknameChanger"], UserControl.NicknameChanger);
+				Assert.Equal((long)st["favoriteCard"], UserControl.FavoriteCard.ObjectId);
+				Assert.Equal(TutorialStep.None, TutorialControl.Step);
+				Assert.False(TutorialControl.IsCompleted);
+
+				// What the chain's steps read is in the controls.
+				Assert.Equal(st["cards"].Select(c => (long)c["objectID"]).OrderBy(x => x), InventoryControl.CardMap.Keys.OrderBy(x => x));
+				Assert.Equal(st["cards"].Select(c => (short)c["cardID"]).OrderBy(x => x), InventoryControl.CardMap.Values.Select(c => c.Code).OrderBy(x => x));
+				Assert.Equal(st["schedules"].Select(x => (long)x["progressId"]).OrderBy(x => x), ScheduleControl.Map.Keys.OrderBy(x => x));
+				Assert.Equal(st["notices"].Select(x => (short)x["code"]), NoticeControl.Map.Keys);
+				Assert.NotNull(UserControl.LevelData);
+				Assert.True(LoginControl.IsAccountExists);
+				Assert.Equal(AuthProvider.TEMP, LoginControl.Auth);
+				Assert.Equal(PlatformChannel.GUEST, AccountControl.SaveAccountChannel);
+
+				// The language change reaches the server and the locale.
+				int code = 0;
+				UserControl.ChangeLanguage((short)Language.enUS, c => code = c);
+				Assert.True(TestServer.Pump(() => code != 0));
+				Assert.Equal(1000, code);
+				Assert.Equal(Language.enUS, UserControl.Language);
+				Assert.Equal((short)Language.enUS, LocaleControl.LanguageCode);
+				Assert.Equal((int)Language.enUS, (int)s.Server.Snapshot()["user"]["language"]);
+			}
+		}
+
+		[Fact]
+		public void NicknameChangeSpendsTheChangerBeforeDiamonds()
+		{
+			using (var s = new TestServer())
+			{
+				s.Login("rookie");
+				int diamonds = UserControl.Diamond;
+				Assert.Equal(1, UserControl.NicknameChanger);
+
+				int code = 0;
+				UserControl.ValidNickname("second", c => code = c);
+				Assert.True(TestServer.Pump(() => code != 0));
+				Assert.Equal(1000, code);
+
+				// The first change uses the nickname changer, the second 50 diamonds, on both sides.
+				foreach (string nick in new[] { "second", "third" })
+				{
+					code = 0;
+					UserControl.ChangeNickname(nick, c => code = c);
+					Assert.True(TestServer.Pump(() => code != 0));
+					Assert.Equal(1000, code);
+					Assert.Equal(nick, UserControl.Nickname);
+				}
+				JToken u = s.Server.Snapshot()["user"];
+				Assert.Equal(0, UserControl.NicknameChanger);
+				Assert.Equal(diamonds - UserControl.NicknameChangeDiamondCost, UserControl.Diamond);
+				Assert.Equal((int)u["nicknameChanger"], UserControl.NicknameChanger);
+				Assert.Equal((int)u["diamond"] + (int)u["freeDiamond"], UserControl.Diamond);
+				Assert.Equal("third", (string)u["nickname"]);
+			}
+		}
+	}
+}
