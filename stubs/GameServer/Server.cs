@@ -176,7 +176,7 @@ namespace GameServer
 			if (!File.Exists(full))
 				return !rel.StartsWith("res/") ? null : rel.EndsWith(".png") ? Convert.FromBase64String(BlankPng) : new byte[0];
 			if (!full.EndsWith(".json") && !full.EndsWith(".bin")) return File.ReadAllBytes(full);
-			return Encoding.UTF8.GetBytes(File.ReadAllText(full).Replace("$SERVER/", BaseAddress));
+			return Encoding.UTF8.GetBytes(DataText(full).Replace("$SERVER/", BaseAddress));
 		}
 
 		private const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";

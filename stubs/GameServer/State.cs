@@ -37,6 +37,14 @@ namespace GameServer
 
 		private static long Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); } }
 
+		/// <summary>A data file's text. The attendance table is published month by month: "$YEAR" and "$MONTH"
+		/// in it stand for the current month.</summary>
+		private static string DataText(string file)
+		{
+			var now = DateTime.UtcNow;
+			return File.ReadAllText(file).Replace("$YEAR", now.Year.ToString()).Replace("$MONTH", now.Month.ToString());
+		}
+
 		/// <summary>An asset table as the client downloads it (data/asset/&lt;key&gt;.bin: a JSON array of rows).</summary>
 		private JArray Table(string key)
 		{
@@ -44,7 +52,7 @@ namespace GameServer
 			if (!tables.TryGetValue(key, out t))
 			{
 				string file = Path.Combine(DataDir, "asset", key + ".bin");
-				t = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+				t = File.Exists(file) ? JArray.Parse(DataText(file)) : new JArray();
 				tables[key] = t;
 			}
 			return t;
