@@ -24,13 +24,6 @@ public class StoreRubyView : View, IEnhancedScrollerDelegate
 	
 	private int maxCount;
 	
-	private readonly int paddingSingle = 366;
-	private readonly int paddingDouble = 190;
-	
-	public EnhancedScroller Scroller { get { return scroller; } }
-	
-	public float Space { get { return space; } }
-	
 	private void Awake()
 	{
 		scroller.Delegate = this;
@@ -43,26 +36,11 @@ public class StoreRubyView : View, IEnhancedScrollerDelegate
 	{
 		this.maxCount = maxCount;
 		
-		int padding = 0;
-		// Left padding centres one or two cells; three or more get no padding and fill the row
-		// from the left.
-		switch(maxCount)
-		{
-			case 1: padding = paddingSingle; break;
-			case 2: padding = paddingDouble; break;
-		}
-		scroller.padding.left = padding;
-		
 		onEventListener = eventListener;
 		
 		// Reload goes after the listener is stored, because the cells pull their data from it
 		// while being built.
 		scroller.ReloadData(0.0f);
-	}
-	
-	public void Refresh()
-	{
-		scroller.RefreshActiveCellViews();
 	}
 	
 	public int GetNumberOfCells(EnhancedScroller scroller)
