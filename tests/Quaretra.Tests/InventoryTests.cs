@@ -9,15 +9,6 @@ namespace Quaretra.Tests
 {
 	public class InventoryTests
 	{
-		/// <summary>Runs a call that answers with a code and waits for it.</summary>
-		static int Run(Action<Action<int>> call)
-		{
-			int code = 0;
-			call(c => code = c);
-			Assert.True(TestServer.Pump(() => code != 0), "no answer");
-			return code;
-		}
-
 		/// <summary>Cards bought as the store scene buys them: one-card packs for 30 diamonds, then into the inventory.</summary>
 		static List<Card> BuyCards(int count)
 		{
@@ -25,7 +16,7 @@ namespace Quaretra.Tests
 			for (int i = 0; i < count; i++)
 			{
 				List<RecentProvide> list = null;
-				Assert.Equal(1000, Run(done => StoreControl.BuyCardPack(CardStoreDataWrapper.GetData(2), (c, l) => { list = l; done(c); })));
+				Assert.Equal(1000, TestServer.Call(done => StoreControl.BuyCardPack(CardStoreDataWrapper.GetData(2), (c, l) => { list = l; done(c); })));
 				ViewControl.PlayPurchaseDonePopup(list, null);
 				cards.AddRange(list.SelectMany(p => p.ToCard()).Select(e => InventoryControl.GetCard(e.objectId)));
 			}
@@ -59,7 +50,7 @@ namespace Quaretra.Tests
 				int level = card.Level, rhythmPoint = UserControl.RhythmPoint, price = materials.Sum(m => m.MaterialPrice);
 
 				CardIntensifyType[] results = null;
-				Assert.Equal(1000, Run(done => InventoryControl.Intensify(card, materials, (c, r) => { results = r; done(c); })));
+				Assert.Equal(1000, TestServer.Call(done => InventoryControl.Intensify(card, materials, (c, r) => { results = r; done(c); })));
 				Assert.Equal(2, results.Length);
 				Assert.All(materials, m => Assert.False(InventoryControl.CardMap.ContainsKey(m.ObjectId)));
 				Assert.All(materials, m => Assert.Null(ServerCard(s, m.ObjectId)));
@@ -82,7 +73,7 @@ namespace Quaretra.Tests
 				int rhythmPoint = UserControl.RhythmPoint, price = cards.Sum(c => c.SellPrice);
 				Assert.True(price > 0);
 
-				Assert.Equal(1000, Run(done => InventoryControl.Sell(cards, done)));
+				Assert.Equal(1000, TestServer.Call(done => InventoryControl.Sell(cards, done)));
 				Assert.All(cards, c => Assert.False(InventoryControl.CardMap.ContainsKey(c.ObjectId)));
 				Assert.All(cards, c => Assert.Null(ServerCard(s, c.ObjectId)));
 				Assert.Equal(rhythmPoint + price, UserControl.RhythmPoint);
@@ -102,12 +93,12 @@ namespace Quaretra.Tests
 				var old = album.Cards[slot];
 				int full = album.Bonus;
 
-				Assert.Equal(1000, Run(done => InventoryControl.Unequip(old, done)));
+				Assert.Equal(1000, TestServer.Call(done => InventoryControl.Unequip(old, done)));
 				Assert.Null(album.Cards[slot]);
 				int empty = album.Bonus;
 				Assert.NotEqual(full, empty);
 
-				Assert.Equal(1000, Run(done => InventoryControl.Equip(card, done)));
+				Assert.Equal(1000, TestServer.Call(done => InventoryControl.Equip(card, done)));
 				Assert.Same(card, album.Cards[slot]);
 				Assert.True(card.IsEquip);
 				Assert.Equal(full, album.Bonus);
@@ -129,14 +120,14 @@ namespace Quaretra.Tests
 				Assert.False(book.IsReceive);
 
 				// Upgrading registers the new grade in the book; its hearts reach the first reward.
-				Assert.Equal(1000, Run(done => InventoryControl.Upgrade(card, material, done)));
+				Assert.Equal(1000, TestServer.Call(done => InventoryControl.Upgrade(card, material, done)));
 				Assert.Equal(CardGrade.B, card.Grade);
 				Assert.False(InventoryControl.CardMap.ContainsKey(material.ObjectId));
 				Assert.True(book.IsContains(card));
 				Assert.True(book.IsReceive);
 
 				var before = InventoryControl.CardMap.Keys.ToList();
-				Assert.Equal(1000, Run(done => CardBookControl.GetReward(done)));
+				Assert.Equal(1000, TestServer.Call(done => CardBookControl.GetReward(done)));
 				var added = InventoryControl.CardMap.Values.Where(c => !before.Contains(c.ObjectId)).ToList();
 				Assert.Single(added);
 				Assert.NotNull(ServerCard(s, added[0].ObjectId));
@@ -160,7 +151,7 @@ namespace Quaretra.Tests
 					long bought = BuyCards(1)[0].ObjectId;
 
 					// The inventory loaded again as login loads it: only the card missing from the saved list is new.
-					Assert.Equal(1000, Run(done => InventoryControl.GetCardList(done)));
+					Assert.Equal(1000, TestServer.Call(done => InventoryControl.GetCardList(done)));
 					bool opened = false;
 					InventoryControl.Open(() => opened = true);
 					Assert.True(TestServer.Pump(() => opened), "open");

@@ -8,14 +8,6 @@ namespace Quaretra.Tests
 	/// <summary>Profile, my room, advancement and the weekly league (issue 17), through the first commit's controls once logged in.</summary>
 	public class ProfileTests
 	{
-		static int Call(Action<Action<int>> call)
-		{
-			int code = 0;
-			call(c => code = c);
-			Assert.True(TestServer.Pump(() => code != 0), "no answer");
-			return code;
-		}
-
 		[Fact]
 		public void ChangingTheProfileImageAndNationIsKeptByUserControl()
 		{
@@ -26,13 +18,13 @@ namespace Quaretra.Tests
 				Assert.Equal(-32768, UserControl.NationCode);
 
 				// ProfileScene.OnCahngeProfile: with no nation yet, nation 0 is sent and kept with the profile.
-				Assert.Equal(1000, Call(cb => UserControl.ChangeProfile(ProfileDataWrapper.GetData(2), cb)));
+				Assert.Equal(1000, TestServer.Call(cb => UserControl.ChangeProfile(ProfileDataWrapper.GetData(2), cb)));
 				Assert.Equal(2, UserControl.ProfileCode);
 				Assert.Equal(2, UserControl.ProfileData.Code);
 				Assert.Equal(0, UserControl.NationCode);
 
 				// OnCahngeNation sends the same call with the current profile.
-				Assert.Equal(1000, Call(cb => UserControl.ChangeNation(NationDataWrapper.GetData(1), cb)));
+				Assert.Equal(1000, TestServer.Call(cb => UserControl.ChangeNation(NationDataWrapper.GetData(1), cb)));
 				Assert.Equal(2, UserControl.ProfileCode);
 				Assert.Equal(1, UserControl.NationCode);
 				Assert.Equal(1, UserControl.NationData.Code);
@@ -56,13 +48,13 @@ namespace Quaretra.Tests
 				Assert.True(AchievementControl.IsNewMark);
 
 				int diamond = (int)s.Server.Snapshot()["user"]["freeDiamond"];
-				Assert.Equal(1000, Call(cb => AchievementControl.GetReward(last, cb)));
+				Assert.Equal(1000, TestServer.Call(cb => AchievementControl.GetReward(last, cb)));
 				Assert.True(last.IsCompleted);
 				Assert.Same(last, AchievementControl.DisplayList.Last());   // done items go after the open ones
 				Assert.Equal(10, ProvideControl.GetData("all").FreeDiamond);
 				Assert.Equal(diamond + 10, (int)s.Server.Snapshot()["user"]["freeDiamond"]);
 				// Done: a second claim is refused with the code AchievementPresenter reads as "not complete".
-				Assert.Equal(-14002, Call(cb => AchievementControl.GetReward(last, cb)));
+				Assert.Equal(-14002, TestServer.Call(cb => AchievementControl.GetReward(last, cb)));
 				Assert.Equal(10, ProvideControl.GetData("all").FreeDiamond);
 			}
 		}
@@ -96,7 +88,7 @@ namespace Quaretra.Tests
 			{
 				s.Login();
 				// A new player skips the league at login; the Lobby fetches it (LobbyScene: !IsOpened).
-				Assert.Equal(1000, Call(cb => LeagueWeeklyControl.GetRank(cb)));
+				Assert.Equal(1000, TestServer.Call(cb => LeagueWeeklyControl.GetRank(cb)));
 				var league = LeagueWeeklyControl.League;
 				// The empty rows are filled with NPCs from NpcControl's cache file, frames later.
 				Assert.True(TestServer.Pump(() => league.RankingList.ToArray().All(r => r.User != null)), "npc fill");

@@ -39,6 +39,15 @@ namespace Quaretra.Tests
 			return until();
 		}
 
+		/// <summary>Runs a call that answers with a code and waits for the answer.</summary>
+		public static int Call(Action<Action<int>> call)
+		{
+			int code = 0;
+			call(c => code = c);
+			Assert.True(Pump(() => code != 0), "no answer");
+			return code;
+		}
+
 		/// <summary>Starts the game as the host does (the "Application" object with Startup) and waits for the server check.</summary>
 		public void StartGame()
 		{
