@@ -42,6 +42,7 @@ namespace Quaretra.Tests
 				s.Login();
 				var last = AchievementControl.Map[3];   // the last of its chain: 3 clears, 10 free diamonds
 				Assert.False(last.IsReceive);
+				MyRoomControl.CheckNewMark();   // as the lobby does when it opens: the mark is static and outlives a login
 				Assert.False(AchievementControl.IsNewMark);
 				for (int i = 0; i < 3; i++) MissionControl.Record();
 				Assert.True(last.IsReceive);
