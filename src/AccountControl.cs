@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Quaretra.Network;
 using Quaretra.Network.Command;
 using Quaretra.Network.Model.Entity;
 
@@ -16,8 +15,6 @@ namespace Quaretra
 	{
 		private const string KEY_SAVE_CHANNEL = "account_save_channel";
 		private const string KEY_CACHE_CHANNEL = "account_cache_channel";
-
-		public static bool IsOpened { get; private set; }
 
 		/// <summary>
 		/// Terms and privacy policy addresses from the manifest, indexed by language code (kr, en).
@@ -40,7 +37,6 @@ namespace Quaretra
 
 		public static void Open()
 		{
-			IsOpened = true;
 			GoogleAccountControl.Init();
 			FacebookAccountControl.Init();
 		}

@@ -49,7 +49,6 @@ namespace Quaretra
 		public static STATE State { get; private set; }
 		public static float Progress { get; private set; }
 		public static bool IsUpdating { get; private set; }
-		public static string ExceptMessage { get; private set; }
 
 		/// <summary>
 		/// Set by Open(true) when downloads wait for the player's consent; TryDownload gives it.
@@ -166,7 +165,6 @@ namespace Quaretra
 			IsRequireTryDownload = requireTryDownload;
 			IsUpdating = false;
 			Progress = 0.0f;
-			ExceptMessage = null;
 			downloadPaths.Clear();
 			State = STATE.Network;
 			task = CoroutineTaskManager.AddTask(OnOpen());
@@ -221,7 +219,6 @@ namespace Quaretra
 
 		private static void Except(string message)
 		{
-			ExceptMessage = message;
 			DebugX.LogWarning("ASSET_EXCEPT: {0}", message);
 			State = STATE.Except;
 		}
@@ -294,23 +291,22 @@ namespace Quaretra
 			}
 			while (IsRequireTryDownload) { yield return null; }
 			var waiter = new WWWFileWaiting();
-			bool isFailed = false;
+			string failure = null;
 			foreach (WWWFile.DownloadPath path in pending) {
 				waiter.Add(WWWFile.LoadFrom_File_or_Location(path._UnsafeAccess_Type(), path._UnsafeAccess_FilePath(), path._UnsafeAccess_Version(), path._UnsafeAccess_Locations(), 16u, WWWFile.ORDER.NEW, r => {
 					if (!r.Value.IsSucceed) {
-						isFailed = true;
-						ExceptMessage = r.Value.Url + ": " + r.Value.Error;
+						failure = r.Value.Url + ": " + r.Value.Error;
 					}
 				}));
 			}
 			waiter.Start();
-			while (!waiter.IsDone && !isFailed) {
+			while (!waiter.IsDone && failure == null) {
 				Progress = 0.5f + 0.5f * waiter.Progress;
 				yield return null;
 			}
-			if (isFailed) {
+			if (failure != null) {
 				waiter.Cancel();
-				Except(ExceptMessage);
+				Except(failure);
 				yield break;
 			}
 

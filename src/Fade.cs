@@ -13,7 +13,6 @@ namespace Quaretra
 		public delegate void OnDoneCallback();
 
 		public static bool IsActive { get; private set; }
-		public static Color CurrentColor { get; private set; }
 		/// <summary>
 		/// 0 = clear, 1 = fully faded.
 		/// </summary>
@@ -24,12 +23,12 @@ namespace Quaretra
 		public static void Out(Color color, float time, OnDoneCallback callback, float delay = 0f)
 		{
 			SetActive(true);
-			Run(color, 1f, time, delay, callback);
+			Run(1f, time, delay, callback);
 		}
 
-		public static void In(Color color, float time, OnDoneCallback callback, float delay = 0f)
+		public static void In(Color color, float time, OnDoneCallback callback)
 		{
-			Run(color, 0f, time, delay, delegate()
+			Run(0f, time, 0f, delegate()
 			{
 				SetActive(false);
 				if (callback != null)
@@ -49,9 +48,8 @@ namespace Quaretra
 			SetActive(false);
 		}
 
-		private static void Run(Color color, float target, float time, float delay, OnDoneCallback callback)
+		private static void Run(float target, float time, float delay, OnDoneCallback callback)
 		{
-			CurrentColor = color;
 			global::Ext.Unity3D.CoroutineTaskManager.AddTask(Play(++serial, target, time, delay, callback));
 		}
 

@@ -1,4 +1,3 @@
-using SEQ;
 using SEQ.Native;
 
 namespace Quaretra {

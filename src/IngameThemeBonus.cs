@@ -16,11 +16,9 @@ namespace Quaretra
 		public bool IsFirst { get { return !isPlayed; } }
 		public bool IsOpened { get; private set; }
 		public bool IsPlaying { get; private set; }
-		public int RaveBonus { get; private set; }
 
 		public void Open(int raveBonus)
 		{
-			RaveBonus = raveBonus;
 			IsOpened = true;
 			IsPlaying = false;
 			gameObject.SetActive(true);

@@ -1,4 +1,3 @@
-using SEQ;
 using UnityEngine;
 
 namespace Quaretra

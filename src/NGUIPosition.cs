@@ -8,12 +8,10 @@ namespace Quaretra
 	/// </summary>
 	public static class NGUIPosition
 	{
-		public static float Width { get; private set; }
 		public static float Height { get; private set; }
 
 		public static void Setup(float width, float height)
 		{
-			Width = width;
 			Height = height;
 		}
 

@@ -12,7 +12,7 @@ namespace Quaretra
 			// An auto login whose saved credentials no longer match (LoginControl turns -3001 into it).
 			public const int LoginFailed = ResponseCode.NOT_EXIST_USER;
 			public const int UpdateContentsFailed = ResponseCode.REQUIRED_UPDATE_ASSET_DATA;
-			// No call in src produces it yet; kept apart from every other code.
+			// No call in src produces it; it differs from every other code.
 			public const int BlackUserFailed = -5003;
 			public const int InAppComplete_FailedWriting = ResponseCode.IAP_EXCEPT;
 			public const int SnsAccountNotFound = ResponseCode.NOT_CONNECT_PLATFORM;

@@ -17,9 +17,8 @@ namespace Quaretra
 			Long,
 		}
 
-		// ObjectId values.
+		// ObjectId of a note; 1 is the song's start (IngameView starts the audio there).
 		public const int OBJECT_NOTE = 0;
-		public const int OBJECT_AUDIO_START = 1;
 
 		#region Sequence
 		public int Id;

@@ -152,12 +152,6 @@ namespace Quaretra
 			set { if (btnOk != null) btnOk.Text = value; }
 		}
 
-		public string BtnCancelString
-		{
-			get { return btnCancel != null ? btnCancel.Text : string.Empty; }
-			set { if (btnCancel != null) btnCancel.Text = value; }
-		}
-
 		public bool BtnOkEnable
 		{
 			get { return btnOk != null && btnOk.interactable; }

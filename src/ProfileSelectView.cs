@@ -208,7 +208,7 @@ namespace Quaretra
 			}
 		}
 
-		public void OnChangedArtistList(int index)
+		private void OnChangedArtistList(int index)
 		{
 			if (!isSettingOption)
 			{

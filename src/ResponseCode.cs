@@ -99,6 +99,7 @@ namespace Quaretra
         // IAP
         public const int IAP_EXCEPT                     = -33000;         // IAP 예외사항
     }
+
     /// <summary>
     /// The other names the callers give the same codes; each carries its ResponseCode value.
     /// </summary>

@@ -269,7 +269,7 @@ namespace Quaretra
 											++StoreControl.CountMap[data.Code];
 										}
 										TrackingBusinessControl.SendProvideList(provideList, "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "01_recommendStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "01_recommendStore", null, null, data.AnalyticsData);
 										switch (data.PaymentType)
 										{
 										case ItemCategory.PaidDiamond:
@@ -370,7 +370,7 @@ namespace Quaretra
 									if (responseCode == 1000)
 									{
 										TrackingBusinessControl.SendProvideList(provideList, "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "03_emeraldStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "03_emeraldStore", null, null, data.AnalyticsData);
 										TrackingControl.TrackEvent("01_economy", "08_useEmerald", "Event", "EmeraldStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 									}
 									DoBuyResult(responseCode, provideList);
@@ -444,7 +444,7 @@ namespace Quaretra
 									{
 										MissionControl.BuyCardPack();
 
-										TrackingControl.TrackEvent("03_store", "05_cardPackStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "05_cardPackStore", null, null, data.AnalyticsData);
 										switch (data.PaymentType)
 										{
 										case ItemCategory.PaidDiamond:
@@ -530,7 +530,7 @@ namespace Quaretra
 									{
 										data.OnPurchase(events);
 										TrackingBusinessControl.SendProvideList(provideList, isEvent ? "Normal" : "Event", data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "02_diamondStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "02_diamondStore", null, null, data.AnalyticsData);
 										TrackingControl.TrackPurchase(data.Sku, data.AnalyticsData, data.CurrencyCode, data.Price, data.Quantity, transactionId, skuDetail, purchaseData, dataSignature);
 										OnTabDiamond();
 									}
@@ -581,7 +581,7 @@ namespace Quaretra
 			                        if (responseCode == 1000)
 						    		{
 										TrackingBusinessControl.SendProvideList(provideList, data.EventCode, data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "04_rhythmPointStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "04_rhythmPointStore", null, null, data.AnalyticsData);
 					    				TrackingControl.TrackEvent("01_economy", "05_useDiamond", data.EventCode, "RhythmPointStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 						    		}
 						    		DoBuyResult(responseCode, provideList);
@@ -627,7 +627,7 @@ namespace Quaretra
 			                        if (responseCode == 1000)
 						    		{
 										TrackingBusinessControl.SendProvideList(provideList, data.EventCode, data.AnalyticsData, data.AnalyticsData);
-										TrackingControl.TrackEvent("03_store", "06_headphoneStore", null, null, data.AnalyticsData, 1L);
+										TrackingControl.TrackEvent("03_store", "06_headphoneStore", null, null, data.AnalyticsData);
 										TrackingControl.TrackEvent("01_economy", "05_useDiamond", data.EventCode, "HeadphoneStore", "Quantity", data.Price, data.AnalyticsData, data.Price);
 						    		}
 						    		DoBuyResult(responseCode, provideList);

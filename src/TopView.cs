@@ -48,7 +48,6 @@ namespace Quaretra
 		#endregion
 
 		private Action touchLockFunction;
-		private int headphoneCount;
 
 		void Awake()
 		{
@@ -108,7 +107,6 @@ namespace Quaretra
 
 		public void UpdateHeadphone(int count, int displayMax, bool isCharging)
 		{
-			headphoneCount = count;
 			headphone.text = Math.Min(count, displayMax).ToCommaSeparatedStringI();
 			remainingTime.gameObject.SetActive(isCharging);
 		}
@@ -180,7 +178,6 @@ namespace Quaretra
 			{
 				onSound();
 			}
-			headphoneCount = count;
 			headphone.text = count.ToCommaSeparatedStringI();
 			if (onDone != null)
 			{

@@ -95,7 +95,7 @@ namespace Quaretra {
 		}
 
 		public static void TrackEvent(string category, string name, string parameter1, string parameter2,
-			string value1Name, long value1, string value2Name = null, long value2 = 0, string value3Name = null, long value3 = 0)
+			string value1Name, long value1 = 0, string value2Name = null, long value2 = 0, string value3Name = null, long value3 = 0)
 		{
 			Tapjoy.TrackEvent(category, name, parameter1, parameter2, value1Name, value1, value2Name, value2, value3Name, value3);
 		}

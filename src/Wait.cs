@@ -17,9 +17,7 @@ namespace Quaretra
 		{
 			public float duration;
 			public float elapsed;
-			public bool isLock;
 			public bool isDone;
-			public float Progress { get { return 0f < duration ? Mathf.Clamp01(elapsed / duration) : 1f; } }
 		}
 
 		private static readonly List<Data> lockList = new List<Data>();
@@ -57,7 +55,7 @@ namespace Quaretra
 
 		private static Data Start(float seconds, bool isLock, Action<Data> callback, bool withProgress)
 		{
-			var data = new Data() { duration = seconds, isLock = isLock };
+			var data = new Data() { duration = seconds };
 			if (isLock)
 			{
 				lockList.Add(data);

@@ -60,7 +60,7 @@ namespace GameServer
 				u["lastHeadphoneCharge"] = Now;
 				foreach (JObject card in Arr("cards")) card["objectID"] = NextId();
 				st["favoriteCard"] = Arr("cards")[0]["objectID"];
-				loggedIn = false;
+				token = null;
 				return null;
 			};
 			d["Account.login"] = c =>
@@ -68,11 +68,11 @@ namespace GameServer
 				var a = st["account"] as JObject;
 				if (a == null || (int)a["provider"] != c.Int(0) || (string)a["userID"] != c.Str(1) || (string)a["localPassword"] != c.Str(2))
 					throw new ApiError(-3001, "no such account");
-				loggedIn = true;
+				token = Guid.NewGuid().ToString("N");
 				User["device"] = c.Int(3);
 				User["lastLogin"] = Now;
 				Recharge();
-				c.Push("refreshAccessToken", Guid.NewGuid().ToString("N"));
+				c.Push("refreshAccessToken", token);
 				if (ComebackOpen() != null) c.Push("comebackAttendanceAvailable");
 				return new JObject
 				{
@@ -90,7 +90,7 @@ namespace GameServer
 			d["Account.findUserObjectID"] = c =>
 			{
 				var a = st["account"] as JObject;
-				if (a == null || (long)a["userObjectID"] != c.Long(0)) throw new ApiError(NotFound, "no such user");
+				if (a == null || (long)a["userObjectID"] != c.Long(0)) throw new ApiError(-5002, "no such user");
 				return Authentication(a);
 			};
 			d["Account.changeProfileImage"] = c => { User["profileCode"] = c.Long(0); User["nationCode"] = c.Int(1); return null; };
@@ -100,7 +100,7 @@ namespace GameServer
 				var row = Row("prd", code);
 				if (Arr("buyProfiles").Any(x => (long)x == code)) throw new ApiError(-5101, "already bought");
 				if (!(bool)row["sell"]) throw new ApiError(-5102, "not for sale");
-				Pay(row["paymentType"].Type == JTokenType.Null ? PaidDiamond : Category((long)row["paymentType"]), (int)row["price"]);
+				if (row["paymentType"].Type != JTokenType.Null) Pay(Category((long)row["paymentType"]), (int)row["price"]);
 				Arr("buyProfiles").Add(code);
 				return null;
 			};
@@ -165,7 +165,7 @@ namespace GameServer
 			// ---- CardBook ----
 			d["CardBook.getList"] = c =>
 			{
-				if (c.Long(0) != (long)User["objectId"]) throw new ApiError(NotFound, "no such user");
+				if (c.Long(0) != (long)User["objectId"]) throw new ApiError(-5002, "no such user");
 				return st["cardBook"].DeepClone();
 			};
 			d["CardBook.regist"] = c =>
@@ -206,7 +206,7 @@ namespace GameServer
 			d["CardInventory.sell"] = c =>
 			{
 				var cards = c.Ids(0).Select(Card).ToList();
-				if (cards.Any(x => (long)x["objectID"] == (long)st["favoriteCard"] || (bool)x["isLock"])) throw new ApiError(NotNow, "favourite or locked card");
+				if (cards.Any(x => (long)x["objectID"] == (long)st["favoriteCard"] || (bool)x["isLock"])) throw new ApiError(-7016, "favourite or locked card");
 				int price = 0;
 				foreach (var card in cards) { price += (int)Balance((int)card["grade"], (int)card["exp"])["sellPrice"]; card.Remove(); }
 				User["freeRhythmPoint"] = (int)User["freeRhythmPoint"] + price;   // the client adds ΣsellPrice (InventoryControl.Sell)
@@ -217,7 +217,7 @@ namespace GameServer
 				var card = Card(c.Long(0));
 				var ids = c.Ids(1);
 				var materials = ids.Select(Card).ToList();
-				if (ids.Contains(c.Long(0)) || materials.Any(m => (long)m["objectID"] == (long)st["favoriteCard"] || (bool)m["isLock"])) throw new ApiError(NotNow, "card not usable as material");
+				if (ids.Contains(c.Long(0)) || materials.Any(m => (long)m["objectID"] == (long)st["favoriteCard"] || (bool)m["isLock"])) throw new ApiError(-7016, "card not usable as material");
 				var target = Row("cdd", (long)card["cardID"]);
 				int exp = 0, price = 0;
 				foreach (var m in materials)
@@ -242,8 +242,10 @@ namespace GameServer
 				var card = Card(c.Long(0));
 				var m = Card(c.Long(1));
 				JObject cd = Row("cdd", (long)card["cardID"]), md = Row("cdd", (long)m["cardID"]);
-				if (m == card || (int)md["theme"] != (int)cd["theme"] || (int)md["artistID"] != (int)cd["artistID"] || (int)m["grade"] != (int)card["grade"] || (int)m["level"] != (int)card["level"])
-					throw new ApiError(NotNow, "the material must be of the same theme, artist, grade and level");
+				// The client's codes: -7008 not the same grade, -7009 not the same artist.
+				if (m == card) throw new ApiError(NotNow, "a card is not its own material");
+				if ((int)m["grade"] != (int)card["grade"]) throw new ApiError(-7008, "not the same grade");
+				if ((int)md["artistID"] != (int)cd["artistID"]) throw new ApiError(-7009, "not the same artist");
 				int grade = (int)card["grade"];
 				if (grade >= 4) throw new ApiError(NotNow, "no higher grade");
 				Pay(PaidRhythmPoint, (int)Row("cgd", grade)["upgradePrice"]);
@@ -283,8 +285,9 @@ namespace GameServer
 			d["Game.getRankTopNMe"] = c =>
 			{
 				var all = (JArray)MusicRanking(c.Int(0), c.Int(1), int.MaxValue)["rankingUserInfo"];
-				var me = all.FirstOrDefault(r => (long)r["objectId"] == (long)User["objectId"]) ?? RankRow(0, 0);
-				return new JObject { ["rankingUserInfo"] = new JArray(all.Count > 0 ? all[0].DeepClone() : me.DeepClone(), me.DeepClone()) };
+				// [the first, this player]: null where there is none (the client shows dashes then).
+				var me = all.FirstOrDefault(r => (long)r["objectId"] == (long)User["objectId"]);
+				return new JObject { ["rankingUserInfo"] = new JArray(all.FirstOrDefault() ?? JValue.CreateNull(), me ?? JValue.CreateNull()) };
 			};
 			d["Game.getRankOfHonor"] = c =>
 			{

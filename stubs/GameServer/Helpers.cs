@@ -171,7 +171,7 @@ namespace GameServer
 			if (objectId != (long)User["objectId"])
 			{
 				var p = Arr("rankers").Children<JObject>().FirstOrDefault(x => (long)x["objectId"] == objectId);
-				if (p == null) throw new ApiError(NotFound, "no such user");
+				if (p == null) throw new ApiError(-5002, "no such user");
 				var top = ((JArray)p["scores"]).OrderByDescending(x => (int)x["score"]).FirstOrDefault();
 				return new JArray(Stat(0, top == null ? 0 : (int)top["score"], top == null ? null : top["music"], top == null ? 0 : (long)top["updatedAt"]));
 			}
@@ -215,7 +215,7 @@ namespace GameServer
 		private JObject Schedule(long progressId)
 		{
 			var s = Arr("schedules").Children<JObject>().FirstOrDefault(x => (long)x["progressId"] == progressId);
-			if (s == null) throw new ApiError(NotFound, "no such schedule " + progressId);
+			if (s == null) throw new ApiError(-13001, "no such schedule " + progressId);
 			return s;
 		}
 
@@ -237,7 +237,7 @@ namespace GameServer
 		private JArray Buy(string table, int code, int payCategory, int goods, string countKey)
 		{
 			var row = Row(table, code);
-			if (countKey != null && row["buyCount"] != null && (int)row["buyCount"] > 0 && Count(countKey, code) >= (int)row["buyCount"]) throw new ApiError(NotNow, "sold out");
+			if (countKey != null && row["buyCount"] != null && (int)row["buyCount"] > 0 && Count(countKey, code) >= (int)row["buyCount"]) throw new ApiError(-6011, "sold out");
 			Pay(payCategory >= 0 ? payCategory : Category((long)row["paymentType"]), (int)row["price"]);
 			int quantity = (int)row["quantity"] + (int)row["bonusQuantity"];
 			var p = row["item"] != null ? GiveItem((long)row["item"], quantity, "store") : Give(goods, quantity, "store");
@@ -261,7 +261,7 @@ namespace GameServer
 		{
 			var ps = st["purchases"] as JObject;
 			var p = ps == null ? null : ps[id.ToString()] as JObject;
-			if (p == null) throw new ApiError(NotFound, "no such purchase " + id);
+			if (p == null) throw new ApiError(-6007, "no such purchase " + id);
 			if (string.IsNullOrEmpty(receipt)) throw new ApiError(BadParams, "no receipt");
 			ps.Remove(id.ToString());
 			string table = (string)p["table"];

@@ -28,10 +28,8 @@ namespace GameServer
 		public const int BadRequest = -9001;   // headers, cipher text or JSON not readable
 		public const int UnknownCall = -9002;  // no such clazz.method
 		public const int BadParams = -9003;    // the params are not what the call takes
-		public const int NoSession = -9004;    // the call needs a logged-in player
-		public const int NotFound = -9005;     // no such card, message, product, session ...
+		public const int NotFound = -9005;     // no such message, session, table row ...
 		public const int NotNow = -9006;       // already done, or not open now
-		public const int NotEnough = -9007;    // not enough headphones (the other currencies use the client's codes)
 
 		private HttpListener listener;
 		private Thread thread;
@@ -42,9 +40,9 @@ namespace GameServer
 		public readonly System.Collections.Concurrent.ConcurrentQueue<string> CallLog = new System.Collections.Concurrent.ConcurrentQueue<string>();
 		public string DataDir { get; private set; }
 
-		public Server(string dataDir = null)
+		public Server()
 		{
-			DataDir = dataDir ?? Path.Combine(AppContext.BaseDirectory, "data");
+			DataDir = Path.Combine(AppContext.BaseDirectory, "data");
 			Load();
 			calls = Calls();
 		}
@@ -197,21 +195,12 @@ namespace GameServer
 			return aes;
 		}
 
-		public static string Decrypt(string iv, string base64)
+		private static string Decrypt(string iv, string base64)
 		{
 			using (var aes = CreateAes(iv))
 			{
 				byte[] data = Convert.FromBase64String(base64);
 				return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
-			}
-		}
-
-		public static string Encrypt(string iv, string text)
-		{
-			using (var aes = CreateAes(iv))
-			{
-				byte[] data = Encoding.UTF8.GetBytes(text);
-				return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
 			}
 		}
 
@@ -237,8 +226,9 @@ namespace GameServer
 				JToken result;
 				lock (sync)
 				{
-					var call = new Call { Params = paramz, Invoke = invoke, RemoteIp = remoteIp, Token = headers["X-SuperStar-AccessToken"] };
-					if (!openCalls.Contains(name) && !loggedIn) throw new ApiError(NoSession, "log in first");
+					// -3009 (the client's ACCESSTOKEN_UNVALIDATE): not the token the last login gave.
+					if (!openCalls.Contains(name) && (token == null || headers["X-SuperStar-AccessToken"] != token)) throw new ApiError(-3009, "log in first");
+					var call = new Call { Params = paramz, Invoke = invoke, RemoteIp = remoteIp };
 					result = handler(call);
 				}
 				answer["code"] = Success;
@@ -267,7 +257,6 @@ namespace GameServer
 			public JArray Params;
 			public JArray Invoke;
 			public string RemoteIp;
-			public string Token;
 
 			public JToken P(int i)
 			{

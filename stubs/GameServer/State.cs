@@ -12,7 +12,7 @@ namespace GameServer
 	{
 		private JObject seed;
 		private JObject st;
-		private bool loggedIn;
+		private string token;   // the access token the last login gave; null before a login
 		private long sessionId;
 		private short sessionMusic, sessionDiff;
 		private readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
@@ -27,7 +27,6 @@ namespace GameServer
 		{
 			seed = JObject.Parse(File.ReadAllText(Path.Combine(DataDir, "player.json")));
 			st = (JObject)seed.DeepClone();
-			loggedIn = false;
 		}
 
 		/// <summary>A copy of the player's state (the shape of data/player.json), for tests to compare with.</summary>
@@ -74,7 +73,7 @@ namespace GameServer
 		private JObject Card(long objectId)
 		{
 			var c = Arr("cards").Children<JObject>().FirstOrDefault(x => (long)x["objectID"] == objectId);
-			if (c == null) throw new ApiError(NotFound, "card " + objectId + " not found");
+			if (c == null) throw new ApiError(-7000, "card " + objectId + " not found");
 			return c;
 		}
 
@@ -131,8 +130,8 @@ namespace GameServer
 			{ PaidHeadphone, new[] { "headphone", "freeHeadphone" } }, { FreeHeadphone, new[] { "headphone", "freeHeadphone" } },
 			{ PaidRuby, new[] { "ruby", "freeRuby" } }, { FreeRuby, new[] { "ruby", "freeRuby" } },
 		};
-		// The shortage codes the client itself uses (StoreControl.Buy): diamond, rhythm point, ruby.
-		private static readonly Dictionary<string, int> Shortage = new Dictionary<string, int> { { "diamond", -6001 }, { "rhythmPoint", -6004 }, { "ruby", -6035 }, { "headphone", NotEnough } };
+		// The client's shortage codes (ResponseCode.NOT_ENOUGH_*).
+		private static readonly Dictionary<string, int> Shortage = new Dictionary<string, int> { { "diamond", -6001 }, { "rhythmPoint", -6004 }, { "ruby", -6035 }, { "headphone", -6002 } };
 
 		/// <summary>Takes a price in one currency, free part first (as UserControl's Decrease* does); refuses when the total is short.</summary>
 		private void Pay(int category, int price)

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Application (paths from settings), Debug (to the console), PlayerPrefs (kept in a
+// Stand-in for the Unity engine: Application (paths from settings), Debug (to the console), PlayerPrefs (kept in a
 // file under Application.persistentDataPath), SystemInfo, Screen and Input (state only: no screen, no touches).
 using System;
 using System.Collections.Generic;
@@ -10,9 +10,8 @@ using System.Text;
 namespace UnityEngine {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-	public enum SystemLanguage { English = 10, Japanese = 22, Korean = 23, Unknown = 42 }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
+	public enum DeviceType { Desktop = 3 }
 
 	public static class Application {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -29,7 +28,6 @@ namespace UnityEngine {
 		public static string persistentDataPath { get { return Dir("UNITY_PERSISTENT_DATA_PATH", "persistent"); } }
 		public static string temporaryCachePath { get { return Dir("UNITY_TEMPORARY_CACHE_PATH", "cache"); } }
 		public static string streamingAssetsPath { get { return Dir("UNITY_STREAMING_ASSETS_PATH", "streamingassets"); } }
-		public static string dataPath { get { return Dir("UNITY_DATA_PATH", "data"); } }
 
 		public static RuntimePlatform platform {
 			get {
@@ -38,9 +36,7 @@ namespace UnityEngine {
 			}
 		}
 		public static bool isPlaying { get { return true; } }
-		public static string version { get { return Environment.GetEnvironmentVariable("UNITY_APP_VERSION") ?? "1.0"; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static NetworkReachability internetReachability {
 			get {
 				return Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_INTERNET_REACHABILITY"), out NetworkReachability r)
@@ -61,20 +57,11 @@ namespace UnityEngine {
 			Application.RaiseLog(text, trace ?? "", type);
 		}
 		public static void Log(object message) { Write(LogType.Log, message, null); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message, null); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write(LogType.Error, message, null); }
-		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) {
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
 		}
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
 	}
 
 	// Values live in memory, loaded from the file on first use; every change is written back to the file.
@@ -117,7 +104,6 @@ namespace UnityEngine {
 		public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public static class SystemInfo {
@@ -131,16 +117,14 @@ namespace UnityEngine {
 					return string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName)).Select(b => b.ToString("x2")));
 			}
 		}
-		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 	}
 
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
 	public static class Screen {
 		public static int width { get; private set; } = 1280;
 		public static int height { get; private set; } = 720;
 		public static bool fullScreen { get; set; } = true;
-		public static float dpi { get { return 96f; } }
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
 		public static bool autorotateToLandscapeRight { get; set; } = true;
 		public static bool autorotateToPortrait { get; set; }
@@ -156,7 +140,7 @@ namespace UnityEngine {
 	}
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, F1 = 282, F8 = 289 }
+	public enum KeyCode { Escape = 27, F8 = 289 }
 	public struct Touch {
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
@@ -169,12 +153,6 @@ namespace UnityEngine {
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		internal static void Reset() { multiTouchEnabled = true; }
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Component, Behaviour and MonoBehaviour (messages such as Awake, OnEnable, Start,
+// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (messages such as Awake, OnEnable, Start,
 // Update found by reflection at any access level; coroutines).
 using System;
 using System.Collections;
@@ -10,18 +10,13 @@ namespace UnityEngine {
 		internal GameObject go;
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go?.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.tag == t; }
 		internal virtual bool NeedsRectTransform { get { return false; } }
 		internal virtual void AfterCopy() { }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component {
@@ -49,29 +44,29 @@ namespace UnityEngine {
 			Coroutines.StopAll(this);
 		}
 		internal override void AfterCopy() { awoken = started = enableRan = false; }
-		internal virtual void SendMessage(string message, object arg = null) { }
+		internal virtual void SendMessage(string message) { }
 	}
 
 	public class MonoBehaviour : Behaviour {
 		static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
 
-		// The most derived method of that name taking no argument, or one argument when the message has one.
-		internal static MethodInfo FindMessage(Type type, string name, bool withArg) {
+		// The most derived method of that name taking no argument.
+		static MethodInfo FindMessage(Type type, string name) {
 			lock (messages) {
-				if (messages.TryGetValue((type, name + withArg), out var m)) return m;
+				if (messages.TryGetValue((type, name), out var m)) return m;
 				for (var t = type; m == null && t != typeof(MonoBehaviour); t = t.BaseType)
 					foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (mi.Name == name && mi.GetParameters().Length == (withArg ? 1 : 0) && !mi.ContainsGenericParameters) { m = mi; break; }
-				return messages[(type, name + withArg)] = m;
+						if (mi.Name == name && mi.GetParameters().Length == 0 && !mi.ContainsGenericParameters) { m = mi; break; }
+				return messages[(type, name)] = m;
 			}
 		}
 
 		// Calls a Unity message on this component if its class has one; an exception is logged, as Unity does.
-		internal override void SendMessage(string message, object arg = null) {
-			var m = FindMessage(GetType(), message, arg != null);
+		internal override void SendMessage(string message) {
+			var m = FindMessage(GetType(), message);
 			if (m == null) return;
 			try {
-				var r = m.Invoke(this, arg != null ? new[] { arg } : null);
+				var r = m.Invoke(this, null);
 				if (r is IEnumerator e) StartCoroutine(e);
 			} catch (TargetInvocationException ex) {
 				Debug.LogException(ex.InnerException);
@@ -84,20 +79,8 @@ namespace UnityEngine {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
-			return Coroutines.Start(this, routine, null);
-		}
-		public Coroutine StartCoroutine(string methodName, object value = null) {
-			var m = FindMessage(GetType(), methodName, value != null) ?? FindMessage(GetType(), methodName, true);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			var e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			var c = StartCoroutine(e);
-			if (c != null) c.methodName = methodName;
-			return c;
+			return Coroutines.Start(this, routine);
 		}
 		public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, c => c == routine); }
-		public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, c => c.Root == routine); }
-		public void StopCoroutine(string methodName) { Coroutines.Stop(this, c => c.methodName == methodName); }
-		public void StopAllCoroutines() { Coroutines.StopAll(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: coroutines and the yield instructions they wait on.
+// Stand-in for the Unity engine: coroutines and the yield instructions they wait on.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,21 +34,19 @@ namespace UnityEngine {
 
 	public sealed class Coroutine : YieldInstruction {
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator Root;
 		internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal string methodName;
 		internal bool done;
 		internal object wait;
 		internal float resumeAt;
 		internal int lastFrame;
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; Root = routine; stack.Push(routine); }
+		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 	}
 
 	internal static class Coroutines {
 		static readonly List<Coroutine> running = new List<Coroutine>();
 
-		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method) {
-			var c = new Coroutine(owner, routine) { methodName = method };
+		internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine) {
+			var c = new Coroutine(owner, routine);
 			running.Add(c);
 			Step(c);
 			return c;

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: UnityEvent and UnityAction (listeners added at run time, called in order).
+// Stand-in for the Unity engine: UnityEvent and UnityAction (listeners added at run time, called in order).
 using System;
 using System.Collections.Generic;
 
@@ -6,7 +6,6 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	public abstract class UnityEventBase {
 		internal readonly List<Delegate> listeners = new List<Delegate>();
@@ -17,17 +16,10 @@ namespace UnityEngine.Events {
 	}
 	[Serializable] public class UnityEvent : UnityEventBase {
 		public void AddListener(UnityAction call) { Add(call); }
-		public void RemoveListener(UnityAction call) { Remove(call); }
-		public void Invoke() { foreach (UnityAction d in Snapshot()) d(); }
 	}
 	[Serializable] public abstract class UnityEvent<T0> : UnityEventBase {
 		public void AddListener(UnityAction<T0> call) { Add(call); }
 		public void RemoveListener(UnityAction<T0> call) { Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in Snapshot()) d(arg0); }
-	}
-	[Serializable] public abstract class UnityEvent<T0, T1> : UnityEventBase {
-		public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in Snapshot()) d(arg0, arg1); }
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: GameObject, a named holder of components with an active flag and a place in the
+// Stand-in for the Unity engine: GameObject, a named holder of components with an active flag and a place in the
 // Transform hierarchy.
 using System;
 using System.Collections.Generic;
@@ -12,11 +12,7 @@ namespace UnityEngine {
 		internal int sceneHandle;
 		Transform tr;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, false) { }
-		public GameObject(string name, params Type[] components) : this(name, false) {
-			foreach (var t in components) AddComponent(t);
-		}
 		internal GameObject(string name, bool rect) {
 			this.name = name;
 			tr = rect ? new RectTransform() : new Transform();
@@ -30,10 +26,8 @@ namespace UnityEngine {
 		public Transform transform { get { return tr; } }
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public SceneManagement.Scene scene { get { return new SceneManagement.Scene(sceneHandle); } }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy { get { return activeSelfValue && (tr.parent == null || tr.parent.go.activeInHierarchy); } }
-		public bool CompareTag(string t) { return tag == t; }
 
 		public void SetActive(bool value) {
 			if (value == activeSelfValue || destroyed) return;
@@ -96,9 +90,6 @@ namespace UnityEngine {
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
 			return Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 		}
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) {
-			return Tree(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
-		}
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) {
 			var list = new List<T>();
 			for (var t = tr; t != null; t = t.parent) if (includeInactive || t.go.activeInHierarchy) list.AddRange(t.go.GetComponents<T>());
@@ -119,6 +110,5 @@ namespace UnityEngine {
 			}
 			return Player.objects.FirstOrDefault(g => !g.destroyed && g.name == name && g.activeInHierarchy);
 		}
-		public static GameObject FindWithTag(string tag) { return Player.objects.FirstOrDefault(g => !g.destroyed && g.tag == tag && g.activeInHierarchy); }
 	}
 }

@@ -1,10 +1,8 @@
-// Stands in for the Unity engine: attributes, assets (textures, sprites, clips: blank, nothing is loaded),
+// Stand-in for the Unity engine: attributes, assets (textures, sprites, clips: blank, nothing is loaded),
 // Resources, AsyncOperation, JsonUtility, and the rendering/animation components, which only keep their state.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -12,26 +10,22 @@ namespace UnityEngine {
 	public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute {
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute {
-		public readonly float min, max;
-		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
+		public RangeAttribute(float min, float max) { }
 	}
 
 	public class AsyncOperation : YieldInstruction {
 		public bool isDone { get; private set; }
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 		internal void Complete() { progress = 1f; isDone = true; completed?.Invoke(this); }
 	}
 
 	// No asset files are built into this player: Resources finds nothing.
 	public static class Resources {
-		public static Object Load(string path) { return null; }
 		public static T Load<T>(string path) where T : Object { return null; }
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
 	}
@@ -68,39 +62,27 @@ namespace UnityEngine {
 		public Texture2D texture { get; internal set; }
 	}
 	public class Material : Object { }
-	public sealed class AnimationClip : Object {
-		public float length { get; set; }
-	}
+	public sealed class AnimationClip : Object { }
 
 	// Legacy animation: there are no clips in this player, so a play finishes at once.
 	public sealed class AnimationState {
-		public string name { get; set; }
 		public AnimationClip clip { get; set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public float normalizedTime { get; set; }
-		public bool enabled { get; set; }
-		public float length { get { return clip ? clip.length : 0f; } }
 	}
 	public sealed class Animation : Behaviour, IEnumerable {
-		readonly List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip { get; set; }
-		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+		public AnimationState this[string name] { get { return null; } }
 		public bool isPlaying { get { return false; } }
-		public bool Play() { return clip && Play(clip.name); }
-		public bool Play(string name) { var s = this[name]; if (s != null) s.time = s.normalizedTime = 0f; return s != null; }
+		public bool Play() { return false; }
+		public bool Play(string name) { return false; }
 		public void Stop() { }
-		public bool IsPlaying(string name) { return false; }
-		public void AddClip(AnimationClip c, string name) { states.Add(new AnimationState { name = name, clip = c }); }
-		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
-		public int GetClipCount() { return states.Count; }
+		public IEnumerator GetEnumerator() { yield break; }
 	}
 
 	public struct AnimatorStateInfo {
-		public int shortNameHash { get; internal set; }
 		public float normalizedTime { get; internal set; }
-		public float length { get { return 0f; } }
-		public bool IsName(string name) { return Animator.StringToHash(name) == shortNameHash; }
 	}
 	public sealed class Animator : Behaviour {
 		AnimatorStateInfo state;
@@ -110,9 +92,7 @@ namespace UnityEngine {
 			foreach (char c in name) h = (h ^ c) * 16777619;
 			return (int)h;
 		}
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) {
-			state.shortNameHash = stateNameHash;
 			state.normalizedTime = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return state; }
@@ -121,11 +101,8 @@ namespace UnityEngine {
 	public sealed class ParticleSystem : Component {
 		public Color startColor { get; set; } = Color.white;
 	}
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-	public sealed class Camera : Behaviour {
-		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
-	}
+	public enum RenderMode { ScreenSpaceCamera = 1 }
+	public sealed class Camera : Behaviour { }
 	public sealed class Canvas : Behaviour {
 		internal override bool NeedsRectTransform { get { return true; } }
 		public int sortingOrder { get; set; }
@@ -134,8 +111,6 @@ namespace UnityEngine {
 	}
 	public sealed class CanvasGroup : Component {
 		public float alpha { get; set; } = 1f;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 	public sealed class CanvasRenderer : Component {
 		float alpha = 1f;
@@ -149,7 +124,7 @@ namespace UnityEngine {
 	public class Collider2D : Behaviour { }
 	public sealed class BoxCollider2D : Collider2D { public Vector2 offset; public Vector2 size; }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4 }
 
 	// Immediate-mode GUI draws nothing here: no button is ever pressed.
 	public static class GUI {

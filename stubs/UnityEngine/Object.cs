@@ -1,5 +1,5 @@
-// Stands in for the Unity engine: UnityEngine.Object with Unity's null semantics, Destroy, Instantiate (copies a
-// GameObject tree with its components), DontDestroyOnLoad and the Find helpers.
+// Stand-in for the Unity engine: UnityEngine.Object with Unity's null semantics, Destroy, Instantiate (copies a
+// GameObject tree with its components) and DontDestroyOnLoad.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -35,9 +35,6 @@ namespace UnityEngine {
 			if (IsNull(obj)) return;
 			Player.QueueDestroy(obj, Time.time + t);
 		}
-		public static void DestroyImmediate(Object obj) {
-			if (!IsNull(obj)) Player.DestroyNow(obj);
-		}
 		public static void DontDestroyOnLoad(Object target) {
 			var go = target as GameObject ?? (target as Component)?.go;
 			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
@@ -48,7 +45,6 @@ namespace UnityEngine {
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
 			return (T)Clone(original, parent);
 		}
-		public static Object Instantiate(Object original) { return Clone(original, null); }
 
 		static Object Clone(Object original, Transform parent) {
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -115,10 +111,5 @@ namespace UnityEngine {
 			}
 			return v;
 		}
-
-		public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return Player.FindAll(typeof(T)).Cast<T>().ToArray(); }
-		public static Object FindObjectOfType(Type type) { return Player.FindAll(type).FirstOrDefault(); }
-		public static Object[] FindObjectsOfType(Type type) { return Player.FindAll(type).ToArray(); }
 	}
 }

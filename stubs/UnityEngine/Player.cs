@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: the player's frame loop, which the host and the tests drive by calling
+// Stand-in for the Unity engine: the player's frame loop, which the host and the tests drive by calling
 // Player.RunFrame(); Player.Reset() destroys every object and clears the engine's static state.
 // Player is not a Unity type: it is internal, seen only by the host and the tests, so that it never clashes with
 // the game's own Player class in files that import UnityEngine.
@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Quaretra.Tests")]
 [assembly: InternalsVisibleTo("Host")]
-[assembly: InternalsVisibleTo("Quaretra.Host")]
 
 namespace UnityEngine {
 	internal static class Player {
@@ -38,17 +37,10 @@ namespace UnityEngine {
 				if (!g.destroyed && g.activeInHierarchy)
 					foreach (var c in g.components.ToArray()) if (c is MonoBehaviour m) yield return m;
 		}
-		static void Send(string message, object arg = null) {
-			foreach (var b in Live()) if (b.started && b.isActiveAndEnabled && !b.destroyed) b.SendMessage(message, arg);
+		static void Send(string message) {
+			foreach (var b in Live()) if (b.started && b.isActiveAndEnabled && !b.destroyed) b.SendMessage(message);
 		}
 
-		// Sends OnApplicationFocus/OnApplicationPause to every active script, as a device does when the app goes to
-		// the background (paused true) or comes back.
-		public static void SetPaused(bool paused) {
-			if (paused) Send("OnApplicationFocus", false);
-			Send("OnApplicationPause", paused);
-			if (!paused) Send("OnApplicationFocus", true);
-		}
 		internal static void Quit() {
 			if (quitRequested) return;
 			quitRequested = true;
@@ -69,14 +61,6 @@ namespace UnityEngine {
 
 		internal static void QueueDestroy(Object obj, float at) {
 			if (!destroyQueue.Any(d => ReferenceEquals(d.Key, obj))) destroyQueue.Add(new KeyValuePair<Object, float>(obj, at));
-		}
-		internal static IEnumerable<Object> FindAll(Type type) {
-			foreach (var g in objects.ToArray()) {
-				if (g.destroyed || !g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) yield return g;
-				foreach (var c in g.components.ToArray())
-					if (type.IsInstanceOfType(c) && !c.destroyed && (!(c is Behaviour b) || b.enabled)) yield return c;
-			}
 		}
 
 		// Destroys now: OnDisable, then OnDestroy for each script that woke, children included.
@@ -113,7 +97,6 @@ namespace UnityEngine {
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
-		public static float timeSinceLevelLoad { get { return time - SceneManagement.SceneManager.loadTime; } }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float maximumDeltaTime { get; set; } = 1f / 3f;

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: SceneManager. There are no scene files: a load completes on a later frame and
+// Stand-in for the Unity engine: SceneManager. There are no scene files: a load completes on a later frame and
 // adds no object; a single-mode load destroys the objects not kept by DontDestroyOnLoad, as Unity does.
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement {
 		internal Scene(int handle) { this.handle = handle; }
 		SceneManager.Entry Entry { get { SceneManager.all.TryGetValue(handle, out var e); return e; } }
 		public bool IsValid() { return Entry != null; }
-		public bool isLoaded { get { return SceneManager.scenes.Contains(Entry); } }
 		public string name { get { return Entry?.name; } }
 		public string path { get { return Entry?.path; } }
 		public int buildIndex { get { return Entry?.buildIndex ?? -1; } }
@@ -20,10 +19,6 @@ namespace UnityEngine.SceneManagement {
 			var h = handle;
 			return Player.objects.Where(g => !g.destroyed && g.transform.parent == null && g.sceneHandle == h).ToArray();
 		}
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
-		public override bool Equals(object o) { return o is Scene s && s.handle == handle; }
-		public override int GetHashCode() { return handle; }
 	}
 
 	public static class SceneManager {
@@ -35,7 +30,6 @@ namespace UnityEngine.SceneManagement {
 		static readonly List<Load> loads = new List<Load>();
 		static int nextHandle;
 		internal static int activeHandle;
-		internal static float loadTime;
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 		public static event UnityAction<Scene> sceneUnloaded;
@@ -49,7 +43,6 @@ namespace UnityEngine.SceneManagement {
 			all.Clear();
 			Add(new Entry { handle = ++nextHandle, buildIndex = 0, name = "", path = "" });
 			activeHandle = nextHandle;
-			loadTime = 0f;
 		}
 
 		static void Add(Entry e) { all[e.handle] = e; scenes.Add(e); }
@@ -60,7 +53,6 @@ namespace UnityEngine.SceneManagement {
 		public static Scene GetSceneByName(string name) { return new Scene(scenes.FirstOrDefault(s => s.name == name)?.handle ?? 0); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Queue(sceneName, -1, mode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { return Queue("", sceneBuildIndex, mode); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Queue(sceneName, -1, mode); }
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) { Queue("", sceneBuildIndex, mode); }
 
@@ -95,7 +87,6 @@ namespace UnityEngine.SceneManagement {
 					scenes.Clear();
 					Add(entry);
 					activeHandle = entry.handle;
-					loadTime = Time.time;
 					foreach (var s in gone) sceneUnloaded?.Invoke(new Scene(s.handle));
 					activeSceneChanged?.Invoke(old, new Scene(entry.handle));
 				} else Add(entry);

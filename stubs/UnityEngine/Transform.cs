@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: Transform and RectTransform, the parent/children hierarchy with local position,
+// Stand-in for the Unity engine: Transform and RectTransform, the parent/children hierarchy with local position,
 // scale and angles (no rotation maths: world values add up along the parents).
 using System;
 using System.Collections;
@@ -29,7 +29,6 @@ namespace UnityEngine {
 			set { localEulerAngles = parentValue == null ? value : value - parentValue.eulerAngles; }
 		}
 		public void Translate(Vector3 translation) { position += translation; }
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
 
 		internal void SetParentRaw(Transform p) {
 			parentValue?.children.Remove(this);
@@ -52,16 +51,13 @@ namespace UnityEngine {
 			else if (!wasActive && go.activeInHierarchy) go.Activate();
 		}
 
-		public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
 		public void SetSiblingIndex(int index) {
 			if (parentValue == null) return;
 			var list = parentValue.children;
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
 		}
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentValue) if (t == p) return true; return false; }
 
 		// Finds a descendant by name or by a relative path "a/b/c" (inactive children included).
 		public Transform Find(string path) {
@@ -75,7 +71,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public Transform FindChild(string path) { return Find(path); }
 	}
 
 	public sealed class RectTransform : Transform {

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: the UI components. Nothing is drawn; each keeps its values, fires its events when
+// Stand-in for the Unity engine: the UI components. Nothing is drawn; each keeps its values, fires its events when
 // a value changes, and sizes itself plainly where a layout asks for it.
 using System.Collections;
 using System.Collections.Generic;
@@ -10,13 +10,10 @@ namespace UnityEngine.UI {
 	public abstract class Graphic : UIBehaviour {
 		public virtual Color color { get; set; } = Color.white;
 		public virtual Material material { get; set; }
-		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>() ?? gameObject.AddComponent<CanvasRenderer>(); } }
 		public virtual void SetNativeSize() { }
 		public virtual void SetAllDirty() { }
-		public virtual void SetVerticesDirty() { }
-		public virtual void SetLayoutDirty() { }
 
 		// Moves the renderer's alpha to the target over the duration (at once when the object is inactive).
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) {
@@ -34,30 +31,24 @@ namespace UnityEngine.UI {
 			canvasRenderer.SetAlpha(to);
 		}
 	}
-	public abstract class MaskableGraphic : Graphic {
-		public bool maskable { get; set; } = true;
-	}
+	public abstract class MaskableGraphic : Graphic { }
 
 	public class Text : MaskableGraphic {
 		public virtual string text { get; set; } = "";
 		public int fontSize { get; set; } = 14;
 		public float lineSpacing { get; set; } = 1f;
 		public TextAnchor alignment { get; set; }
-		public bool supportRichText { get; set; } = true;
 		// No font here: each character counts half the font size wide, each line the font size high.
 		public virtual float preferredWidth { get { return (text ?? "").Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
 		public virtual float preferredHeight { get { return (text ?? "").Split('\n').Length * fontSize * lineSpacing; } }
 	}
 
 	public class Image : MaskableGraphic {
-		public enum Type { Simple, Sliced, Tiled, Filled }
 		public Sprite sprite { get; set; }
 		public Sprite overrideSprite { get { return overrideValue ?? sprite; } set { overrideValue = value; } }
 		Sprite overrideValue;
-		public Type type { get; set; }
 		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 		float fill = 1f;
-		public bool preserveAspect { get; set; }
 		public override void SetNativeSize() {
 			var t = overrideSprite ? overrideSprite.texture : null;
 			if (t) rectTransform.sizeDelta = new Vector2(t.width, t.height);
@@ -74,20 +65,16 @@ namespace UnityEngine.UI {
 
 	public class Selectable : UIBehaviour {
 		public bool interactable { get; set; } = true;
-		public Graphic targetGraphic { get; set; }
-		public virtual bool IsInteractable() { return interactable; }
 	}
 
-	public class Button : Selectable, IPointerClickHandler {
+	public class Button : Selectable {
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler {
+	public class Toggle : Selectable {
 		public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-		public Graphic graphic { get; set; }
 		bool on;
 		ToggleGroup groupValue;
 		public ToggleGroup group {
@@ -110,7 +97,6 @@ namespace UnityEngine.UI {
 				onValueChanged.Invoke(value);
 			}
 		}
-		public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
 		internal override void AfterCopy() { base.AfterCopy(); var g = groupValue; groupValue = null; group = g; }
 	}
 
@@ -120,9 +106,6 @@ namespace UnityEngine.UI {
 		internal void NotifyToggleOn(Toggle toggle) {
 			foreach (var t in toggles.ToArray()) if (t != toggle && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; }
 		}
-		public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-		public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-		public void SetAllTogglesOff() { bool keep = allowSwitchOff; allowSwitchOff = true; foreach (var t in toggles.ToArray()) t.isOn = false; allowSwitchOff = keep; }
 	}
 
 	public class InputField : Selectable {
@@ -157,19 +140,15 @@ namespace UnityEngine.UI {
 
 	// Scrolling moves the content inside the viewport; the normalized positions are worked out from their rectangles.
 	public class ScrollRect : UIBehaviour {
-		public enum MovementType { Unrestricted, Elastic, Clamped }
+		public enum MovementType { Elastic = 1, Clamped = 2 }
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 		public RectTransform content { get; set; }
 		public RectTransform viewport { get; set; }
 		public bool horizontal { get; set; } = true;
-		public bool vertical { get; set; } = true;
 		public MovementType movementType { get; set; } = MovementType.Elastic;
-		public bool inertia { get; set; } = true;
-		public Vector2 velocity { get; set; }
 		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
-		public void StopMovement() { velocity = Vector2.zero; }
 
 		RectTransform View { get { return viewport ? viewport : (RectTransform)transform; } }
 		float GetNormalized(int axis) {
@@ -201,18 +180,14 @@ namespace UnityEngine.UI {
 	}
 
 	public class LayoutElement : UIBehaviour {
-		public bool ignoreLayout { get; set; }
-		public float minWidth { get; set; } = -1f;
 		public float minHeight { get; set; } = -1f;
 		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
-		public float flexibleWidth { get; set; } = -1f;
-		public float flexibleHeight { get; set; } = -1f;
 	}
 
 	// Sizes its rectangle to the preferred size that a LayoutElement or Text on the same object gives.
 	public class ContentSizeFitter : UIBehaviour {
-		public enum FitMode { Unconstrained, MinSize, PreferredSize }
+		public enum FitMode { Unconstrained, PreferredSize = 2 }
 		public FitMode horizontalFit { get; set; }
 		public FitMode verticalFit { get; set; }
 		float Preferred(int axis) {
@@ -236,11 +211,7 @@ namespace UnityEngine.UI {
 	}
 
 	public class CanvasScaler : UIBehaviour {
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
-		public ScaleMode uiScaleMode { get; set; }
+		public enum ScreenMatchMode { MatchWidthOrHeight }
 		public ScreenMatchMode screenMatchMode { get; set; }
-		public float matchWidthOrHeight { get; set; }
-		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: WWW, doing real HTTP (GET, or POST with a body and headers) in the background
+// Stand-in for the Unity engine: WWW, doing real HTTP (GET, or POST with a body and headers) in the background
 // and reading file:// addresses; a coroutine that yields it waits until isDone.
 using System;
 using System.Collections.Generic;
@@ -16,12 +16,10 @@ namespace UnityEngine {
 		volatile bool done;
 		byte[] data;
 		string errorText;
-		Texture2D tex;
 
 		public string url { get; }
 		public bool isDone { get { return done; } }
 		public override bool keepWaiting { get { return !done; } }
-		public float progress { get { return done ? 1f : 0f; } }
 		public string error { get { return done ? errorText : null; } }
 		public byte[] bytes { get { return done ? data ?? new byte[0] : new byte[0]; } }
 		public string text {
@@ -32,13 +30,6 @@ namespace UnityEngine {
 			}
 		}
 		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-		// No image decoding here: a blank texture of the size the image's header gives (8x8 otherwise).
-		public Texture2D texture {
-			get {
-				if (tex == null) { tex = new Texture2D(8, 8); tex.LoadImage(bytes); }
-				return tex;
-			}
-		}
 
 		public WWW(string url) : this(url, null, null) { }
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) {

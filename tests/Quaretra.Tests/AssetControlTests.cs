@@ -17,7 +17,8 @@ namespace Quaretra.Tests
 			{
 				string preview = Path.Combine(dir, "preview.ogg");
 				File.WriteAllBytes(preview, new byte[] { 1, 2, 3 });
-				File.WriteAllText(Path.Combine(dir, "a.json"), "{\"version\":7,\"files\":[\"msd\"]}");
+				// A version of its own, unlike the server stand-in's set: the download cache keys files by version.
+				File.WriteAllText(Path.Combine(dir, "a.json"), "{\"version\":70,\"files\":[\"msd\"]}");
 				File.WriteAllText(Path.Combine(dir, "msd.bin"), "[{\"code\":31,\"albumCode\":1,\"orderIndex\":0,\"localeName\":0,\"previewSound\":\"" + new Uri(preview).AbsoluteUri + "\"}]");
 
 				AssetControl.Address = new Uri(dir).AbsoluteUri + "/";
@@ -31,7 +32,7 @@ namespace Quaretra.Tests
 				}
 
 				Assert.Equal(AssetControl.STATE.Done, AssetControl.State);
-				Assert.Equal(7, AssetControl.InstalledAssetVersion);
+				Assert.Equal(70, AssetControl.InstalledAssetVersion);
 				MusicDataWrapper.Open();
 				Assert.NotNull(MusicDataWrapper.GetData(31));
 				Assert.Null(MusicDataWrapper.GetData(32));

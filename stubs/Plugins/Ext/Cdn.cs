@@ -45,7 +45,6 @@ namespace Ext.Unity3D.Cdn {
 			readonly TYPE type;
 			readonly string url, filePath, version;
 			readonly Location[] locations;
-			readonly bool checkVersion;
 
 			public DownloadPath(TYPE type, string url) : this(type, url, null, null, false) { }
 			/// <summary>checkVersion: a cached file counts only when its stored version equals version.</summary>
@@ -54,7 +53,6 @@ namespace Ext.Unity3D.Cdn {
 				this.url = url;
 				this.filePath = filePath;
 				this.version = checkVersion ? (version ?? string.Empty) : null;
-				this.checkVersion = checkVersion;
 				locations = Location.CreateNet(url);
 			}
 
@@ -78,7 +76,6 @@ namespace Ext.Unity3D.Cdn {
 
 		/// <summary>The outcome of one load; Bytes is null until it succeeded.</summary>
 		public class Data {
-			public TYPE Type { get; internal set; }
 			public string Url { get; internal set; }
 			public string FilePath { get; internal set; }
 			public bool IsDone { get; internal set; }
@@ -216,7 +213,7 @@ namespace Ext.Unity3D.Cdn {
 
 		static Result Enqueue(TYPE type, string ramKey, string filePath, string version, Location[] locations, uint maxRetryCount, ORDER order, OnResultCallback callback) {
 			var r = new Result {
-				Value = new Data { Type = type, FilePath = filePath, Url = locations != null && locations.Length > 0 ? locations[0].Url : null },
+				Value = new Data { FilePath = filePath, Url = locations != null && locations.Length > 0 ? locations[0].Url : null },
 				ramKey = ramKey, filePath = filePath, version = version, locations = locations ?? new Location[0],
 				maxRetryCount = maxRetryCount, order = order, callback = callback,
 			};

@@ -5,25 +5,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace Ext {
-	/// <summary>Disposables registered under a tag, disposed together.</summary>
+	/// <summary>Disposables registered under a tag, disposed together. Nothing in the game registers one, so a tag
+	/// never holds anything to dispose.</summary>
 	public static class DisposeMap {
-		static readonly Dictionary<string, List<IDisposable>> map = new Dictionary<string, List<IDisposable>>();
-		public static void Add(string tag, IDisposable disposable) {
-			List<IDisposable> list;
-			if (!map.TryGetValue(tag, out list)) map.Add(tag, list = new List<IDisposable>());
-			if (!list.Contains(disposable)) list.Add(disposable);
-		}
-		public static bool Remove(string tag, IDisposable disposable) {
-			List<IDisposable> list;
-			return map.TryGetValue(tag, out list) && list.Remove(disposable);
-		}
-		/// <summary>Disposes everything under the tag (in the order added) and forgets it.</summary>
-		public static void DisposeAllByTag(string tag) {
-			List<IDisposable> list;
-			if (!map.TryGetValue(tag, out list)) return;
-			map.Remove(tag);
-			foreach (var d in list) d.Dispose();
-		}
+		public static void DisposeAllByTag(string tag) { }
 	}
 }
 
@@ -32,7 +17,6 @@ namespace Ext.Collection.AntiGC {
 	public class FastArray<T> : IEnumerable<T> {
 		T[] items;
 		public int Count { get; private set; }
-		public int Capacity { get { return items.Length; } }
 
 		public FastArray(int capacity, int count = 0) {
 			items = new T[Math.Max(Math.Max(capacity, count), 1)];
@@ -63,12 +47,6 @@ namespace Ext.Collection.AntiGC {
 			if (index < Count) Array.Copy(items, index + 1, items, index, Count - index);
 			items[Count] = default(T);
 		}
-		public bool Remove(T item) {
-			int i = Array.IndexOf(items, item, 0, Count);
-			if (i < 0) return false;
-			RemoveAt(i);
-			return true;
-		}
 		public void Clear() { Array.Clear(items, 0, Count); Count = 0; }
 		public T[] ToArray() { var a = new T[Count]; Array.Copy(items, a, Count); return a; }
 
@@ -86,7 +64,6 @@ namespace Ext.Collection.AntiGC {
 				Array.Copy(temp, items, Count);
 			}
 		}
-		public void Sort(IComparer<T> comparer) { Sort(comparer.Compare); }
 
 		public IEnumerator<T> GetEnumerator() { for (int i = 0; i < Count; ++i) yield return items[i]; }
 		IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
@@ -113,16 +90,7 @@ namespace Ext.Collection.AntiGC {
 		void Keep(LinkedListNode<T> node) { node.Value = default(T); cache.Push(node); }
 
 		public new LinkedListNode<T> AddLast(T value) { var n = Take(value); base.AddLast(n); return n; }
-		public new LinkedListNode<T> AddFirst(T value) { var n = Take(value); base.AddFirst(n); return n; }
 		public new void Remove(LinkedListNode<T> node) { base.Remove(node); Keep(node); }
-		public new bool Remove(T value) {
-			var node = Find(value);
-			if (node == null) return false;
-			Remove(node);
-			return true;
-		}
-		public new void RemoveFirst() { Remove(First); }
-		public new void RemoveLast() { Remove(Last); }
 		public new void Clear() { while (First != null) Remove(First); }
 	}
 
@@ -155,7 +123,6 @@ namespace Ext.Collection.AntiGC {
 			return item;
 		}
 		public void RemoveAt(int index) { free.Push(used[index]); used.RemoveAt(index); }
-		public void Clear() { for (int i = used.Count - 1; 0 <= i; --i) RemoveAt(i); }
 	}
 
 	/// <summary>Objects in use in a linked list; freed ones wait in AccessCache for reuse. Capacity is the number of
@@ -173,7 +140,6 @@ namespace Ext.Collection.AntiGC {
 		}
 		public int Count { get { return used.Count; } }
 		public LinkedListNode<T> First { get { return used.First; } }
-		public LinkedListNode<T> Last { get { return used.Last; } }
 
 		public void Reserve(int capacity) {
 			for (; Capacity < capacity; ++Capacity) AccessCache.AddLast(allocator(this));

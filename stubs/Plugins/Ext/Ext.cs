@@ -64,7 +64,6 @@ namespace Ext {
 	/// <summary>Weighted random choice: each pushed weight is one index.</summary>
 	public class Probability {
 		readonly List<float> weights = new List<float>();
-		public void PushProbability(float weight) { weights.Add(weight); }
 		public void PushProbability(IEnumerable<int> list) { foreach (var w in list) weights.Add(w); }
 		/// <summary>An index drawn with the pushed weights; 0 when no weight is positive.</summary>
 		public int CreateProbability() {

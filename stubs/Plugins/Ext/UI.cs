@@ -9,7 +9,6 @@ namespace Ext.Unity3D.UI {
 	public class SpritesComponent : MonoBehaviour {
 		[Serializable]
 		public class SpriteCache {
-			public string name;
 			public Sprite sprite;
 		}
 

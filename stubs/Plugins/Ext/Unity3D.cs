@@ -40,8 +40,6 @@ namespace Ext.Unity3D {
 	/// <summary>The camera that draws the 2D UI, on an object kept across scenes.</summary>
 	public static class _2DSystem {
 		static Camera camera;
-		public static int Width { get; private set; }
-		public static int Height { get; private set; }
 
 		public static Camera Camera {
 			get {
@@ -53,11 +51,8 @@ namespace Ext.Unity3D {
 				return camera;
 			}
 		}
-		/// <summary>Sets the design size the UI is laid out for (0 = the screen's).</summary>
-		public static void Resize(int width, int height) {
-			Width = 0 < width ? width : Screen.width;
-			Height = 0 < height ? height : Screen.height;
-		}
+		/// <summary>Sets the design size the UI is laid out for; nothing is laid out here.</summary>
+		public static void Resize(int width, int height) { }
 	}
 
 	/// <summary>Lowers the render resolution by quality level: -1 is the native size, each level above 0 takes a

@@ -24,9 +24,7 @@ namespace Google
 	{
 		public class SignInException : Exception
 		{
-			public GoogleSignInStatusCode Status { get; private set; }
-
-			public SignInException(GoogleSignInStatusCode status) : base("Google sign-in: " + status) { Status = status; }
+			public SignInException(GoogleSignInStatusCode status) : base("Google sign-in: " + status) { }
 		}
 
 		public static GoogleSignInConfiguration Configuration { get; set; }

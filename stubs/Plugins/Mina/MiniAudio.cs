@@ -31,7 +31,6 @@ namespace Mina
 			public int PausedState;
 			public float Sec;
 			public float Volume;
-			public float Pan;
 		}
 
 		static readonly Dictionary<int, Voice> voices = new Dictionary<int, Voice>();
@@ -111,7 +110,7 @@ namespace Mina
 		public int Play(float volume, float pan, float startSec, bool isLoop)
 		{
 			if (!IsStartedUp && null != logWarning) logWarning("MiniAudio.Play before StartUp: " + Uri);
-			var v = new Voice { Audio = this, Key = ++lastKey, Volume = volume, Pan = pan, Sec = startSec };
+			var v = new Voice { Audio = this, Key = ++lastKey, Volume = volume, Sec = startSec };
 			v.State = isLoop ? AUDIO_STATE.LOOP_PLAY : (IsStream ? AUDIO_STATE.ST_PLAY : AUDIO_STATE.PLAY);
 			Handle = ++lastHandle;
 			UniqueKey = v.Key;

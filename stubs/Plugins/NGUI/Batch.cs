@@ -8,29 +8,20 @@ public class UIBatchSprite : MonoBehaviour
 {
 	public class SpriteCache
 	{
-		public int depth;
 	}
 
 	public class DefaultSpriteCache : SpriteCache
 	{
-		public Vector2 pos;
-		public Vector2 size;
-		public Vector2 pivot;
 		public int sprIdx = -1;
-		public Rect uv;
 		public Color color = Color.white;
 
 		public void UpdatePosition(Vector2 pos, Vector2 size, Vector2 pivot)
 		{
-			this.pos = pos;
-			this.size = size;
-			this.pivot = pivot;
 		}
 
 		public void UpdateUV(UIBatchSprite batch, int index)
 		{
 			sprIdx = index;
-			uv = batch.UVSets[index].UV;
 		}
 	}
 
@@ -47,8 +38,6 @@ public class UIBatchSprite : MonoBehaviour
 	UVSet[] uvSets;
 
 	public int Count { get; private set; }
-	public int RenderingOrder { get; private set; }
-	public bool IsUpdating { get; private set; }
 
 	public UVSet[] UVSets {
 		get {
@@ -82,21 +71,16 @@ public class UIBatchSprite : MonoBehaviour
 	public void BeginUpdate()
 	{
 		Count = 0;
-		IsUpdating = true;
 	}
 
 	public SpriteCache RenderSprite(int depth)
 	{
 		if (Count == caches.Count) caches.Add(CreateCache());
-		SpriteCache cache = caches[Count++];
-		cache.depth = depth;
-		return cache;
+		return caches[Count++];
 	}
 
 	public void EndUpdate(int renderingOrder)
 	{
-		RenderingOrder = renderingOrder;
-		IsUpdating = false;
 	}
 
 	public void Clear()

@@ -9,7 +9,6 @@ public class UIAtlas : MonoBehaviour
 	{
 		public string name;
 		public Rect outer;
-		public Rect inner;
 	}
 
 	public System.Collections.Generic.List<Sprite> spriteList = new System.Collections.Generic.List<Sprite>();
@@ -57,18 +56,14 @@ public class UITexture : UIWidget
 
 public class UIPanel : MonoBehaviour
 {
-	public int RefreshCount { get; private set; }
-	public UIRoot Root { get; private set; }
-
+	/** Nothing is drawn, so there is nothing to refresh. */
 	public void Refresh()
 	{
-		++RefreshCount;
 	}
 
-	/** Looks up the root again, after the panel was moved under another one. */
+	/** Looks up the root again, after the panel was moved under another one: no panel here uses its root. */
 	public void ResetRoot()
 	{
-		Root = GetComponentInParent<UIRoot>();
 	}
 }
 
@@ -85,13 +80,12 @@ public class UICamera : MonoBehaviour
 public class UIButton : MonoBehaviour
 {
 	public bool isEnabled = true;
-	public bool IsPressed { get; private set; }
 
 	public GameObject CachedGameObject { get { return gameObject; } }
 
+	/** Nothing is drawn, so the pressed colour shows nowhere. */
 	public void PressColor(bool isPressed)
 	{
-		IsPressed = isPressed;
 	}
 }
 

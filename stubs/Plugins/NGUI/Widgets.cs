@@ -42,12 +42,9 @@ public class UISpriteFrame : MonoBehaviour
 
 public class UIPolySprite : UISprite
 {
-	public Rect UV { get; private set; }
-
-	/** Takes the UV rect of the current sprite within its atlas texture. */
+	/** Takes the UV rect of the current sprite within its atlas texture: nothing is drawn with it here. */
 	public void SetUV()
 	{
-		UV = UIBatchSprite.ToUV(atlas, sprite);
 	}
 }
 

@@ -38,7 +38,6 @@ namespace SEQ
 
 	public struct SEQTempo
 	{
-		public int tick;
 		public double tickPerSec;
 		public double secPerBeat;
 	}
@@ -47,17 +46,13 @@ namespace SEQ
 	{
 		static readonly Stopwatch clock = Stopwatch.StartNew();
 
-		public static bool IsOpened { get; private set; }
-
 		public static int seq_open(int a, int b, int c)
 		{
-			IsOpened = true;
 			return 0;
 		}
 
 		public static void seq_close()
 		{
-			IsOpened = false;
 		}
 
 		/** Monotonic milliseconds of this process. */
@@ -69,23 +64,19 @@ namespace SEQ
 
 	public unsafe sealed class SeqContext
 	{
-		public static string JniClassName { get; private set; }
-
+		/** There is no Java side here to bind to. */
 		public static void OpenJni(string className)
 		{
-			JniClassName = className;
 		}
 
 		public static void CloseJni()
 		{
-			JniClassName = null;
 		}
 
 		SEQInfo* info;
 		SEQTempo* tempo;
 		SEQEvent* events;
 
-		public string Uri { get; private set; }
 		public bool IsOpened { get { return null != info; } }
 
 		public SEQInfo* Info { get { Check(); return info; } }
@@ -127,7 +118,6 @@ namespace SEQ
 			info->type = list[0][0];
 			info->eventCount = count;
 			info->endTick = 0;
-			tempo->tick = 0;
 			tempo->secPerBeat = 60.0 / list[0][1];
 			tempo->tickPerSec = list[0][2] / tempo->secPerBeat;
 			for (int i = 0; i < count; ++i) {
@@ -135,7 +125,6 @@ namespace SEQ
 				events[i] = new SEQEvent { tick = v[0], channel = v[1], obj = v[2], type = v[3], next = v[4], length = v[5] };
 				info->endTick = Math.Max(info->endTick, v[0] + v[5]);
 			}
-			Uri = uri;
 		}
 
 		public float TickToSec(int tick)
@@ -160,7 +149,6 @@ namespace SEQ
 				tempo = null;
 				events = null;
 			}
-			Uri = null;
 		}
 
 		void Check()

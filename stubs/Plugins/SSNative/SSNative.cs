@@ -1,10 +1,7 @@
 // Stand-in for the maker's native helper library SSNative: there is nothing native to set up here.
 public static class SSNative
 {
-	public static bool IsSetup { get; private set; }
-
 	public static void Setup()
 	{
-		IsSetup = true;
 	}
 }

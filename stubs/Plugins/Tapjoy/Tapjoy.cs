@@ -37,9 +37,7 @@ namespace TapjoyUnity
 		public static event OnPurchaseRequestHandler OnPurchaseRequest;
 		public static event OnRewardRequestHandler OnRewardRequest;
 
-		public string Name { get; private set; }
-
-		public static TJPlacement CreatePlacement(string name) { return new TJPlacement { Name = name }; }
+		public static TJPlacement CreatePlacement(string name) { return new TJPlacement(); }
 		public void RequestContent() { }
 		public void ShowContent() { }
 	}
@@ -60,17 +58,11 @@ namespace TapjoyUnity.Internal
 
 namespace TapjoyUnity.Internal.UnityCompat
 {
-	/// <summary>A copy of one engine scene's data at the moment it was taken.</summary>
+	/// <summary>One engine scene's data, handed to the SDK, which keeps none of it here.</summary>
 	public class SceneCompat
 	{
-		public readonly object scene;
-		public readonly bool isValid;
-		public readonly int buildIndex;
-		public readonly string name, path;
-
 		public SceneCompat(object scene, bool isValid, int buildIndex, string name, string path)
 		{
-			this.scene = scene; this.isValid = isValid; this.buildIndex = buildIndex; this.name = name; this.path = path;
 		}
 	}
 

@@ -1,10 +1,7 @@
 // Stand-in for the pthread_win native library (POSIX threads on Windows): .NET threads need no setup.
 public static class pthread_win
 {
-	public static bool IsSetup { get; private set; }
-
 	public static void Setup()
 	{
-		IsSetup = true;
 	}
 }
