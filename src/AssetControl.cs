@@ -160,7 +160,7 @@ namespace Quaretra
 		/// </summary>
 		public static void Open(bool requireTryDownload)
 		{
-			Close();
+			Close(true);
 			IsOpened = true;
 			IsRequireTryDownload = requireTryDownload;
 			IsUpdating = false;
@@ -170,20 +170,24 @@ namespace Quaretra
 			task = CoroutineTaskManager.AddTask(OnOpen());
 		}
 
-		public static void Close()
+		public static void Close(bool keepBuiltIn = false)
 		{
 			if (IsOpened) {
 				IsOpened = false;
 				if (task != null) { CoroutineTaskManager.RemoveTask(task); task = null; }
 				State = STATE.None;
-				CloseAssetStorages();
+				CloseAssetStorages(keepBuiltIn);
 			}
 		}
 
-		public static void CloseAssetStorages()
+		/// <summary>
+		/// keepBuiltIn: the first three tables (config and locales, which the splash opened from the
+		/// built-in data) stay open, for a set that does not list them.
+		/// </summary>
+		public static void CloseAssetStorages(bool keepBuiltIn = false)
 		{
-			foreach (Table table in Tables) {
-				table.Close();
+			for (int i = keepBuiltIn ? 3 : 0; i < Tables.Length; ++i) {
+				Tables[i].Close();
 			}
 		}
 

@@ -44,9 +44,8 @@ namespace UnityEngine {
 			}
 		}
 
-		// No browser here: the addresses are kept, in order, for whoever wants to look.
-		public static readonly List<string> openedUrls = new List<string>();
-		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("Application.OpenURL: " + url); }
+		// No browser here: the address goes to the log.
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void Quit() { Player.Quit(); }
 	}
 

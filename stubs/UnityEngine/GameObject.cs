@@ -25,7 +25,6 @@ namespace UnityEngine {
 		public GameObject gameObject { get { return this; } }
 		public Transform transform { get { return tr; } }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy { get { return activeSelfValue && (tr.parent == null || tr.parent.go.activeInHierarchy); } }
 

@@ -136,7 +136,7 @@ namespace UnityEngine {
 
 	// Evaluates by straight lines between the keys (no tangents), clamped at both ends.
 	public class AnimationCurve {
-		public Keyframe[] keys;
+		readonly Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
 		public float Evaluate(float t) {
 			if (keys.Length == 0) return 0f;

@@ -67,7 +67,7 @@ namespace UnityEngine {
 			var go = new GameObject(src.objName, src.transform is RectTransform);
 			map[src] = go;
 			go.activeSelfValue = src.activeSelfValue;
-			go.tag = src.tag; go.layer = src.layer;
+			go.tag = src.tag;
 			var t = go.transform;
 			t.CopyFrom(src.transform);
 			map[src.transform] = t;

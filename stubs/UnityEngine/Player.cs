@@ -98,25 +98,22 @@ namespace UnityEngine {
 		public static float unscaledTime { get; private set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static int frameCount { get; private set; }
-		public static float timeScale { get; set; } = 1f;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
-		// Advances by the real time elapsed since the last frame (scaled time capped at maximumDeltaTime).
+		// Advances by the real time elapsed since the last frame (game time capped at 1/3 s, Unity's default maximumDeltaTime).
 		internal static void Advance() {
 			double now = clock.Elapsed.TotalSeconds;
 			unscaledDeltaTime = (float)(now - last);
 			last = now;
 			frameCount++;
 			unscaledTime += unscaledDeltaTime;
-			deltaTime = Math.Min(unscaledDeltaTime, maximumDeltaTime) * timeScale;
+			deltaTime = Math.Min(unscaledDeltaTime, 1f / 3f);
 			time += deltaTime;
 		}
 		internal static void Reset() {
 			last = clock.Elapsed.TotalSeconds;
 			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
 			frameCount = 0;
-			timeScale = 1f;
 		}
 	}
 }

@@ -36,30 +36,26 @@ namespace UnityEngine.UI {
 	public class Text : MaskableGraphic {
 		public virtual string text { get; set; } = "";
 		public int fontSize { get; set; } = 14;
-		public float lineSpacing { get; set; } = 1f;
 		public TextAnchor alignment { get; set; }
 		// No font here: each character counts half the font size wide, each line the font size high.
 		public virtual float preferredWidth { get { return (text ?? "").Split('\n').Max(l => l.Length) * fontSize * 0.5f; } }
-		public virtual float preferredHeight { get { return (text ?? "").Split('\n').Length * fontSize * lineSpacing; } }
+		public virtual float preferredHeight { get { return (text ?? "").Split('\n').Length * fontSize; } }
 	}
 
 	public class Image : MaskableGraphic {
 		public Sprite sprite { get; set; }
-		public Sprite overrideSprite { get { return overrideValue ?? sprite; } set { overrideValue = value; } }
-		Sprite overrideValue;
 		public float fillAmount { get { return fill; } set { fill = Mathf.Clamp01(value); } }
 		float fill = 1f;
 		public override void SetNativeSize() {
-			var t = overrideSprite ? overrideSprite.texture : null;
+			var t = sprite ? sprite.texture : null;
 			if (t) rectTransform.sizeDelta = new Vector2(t.width, t.height);
 		}
 	}
 
 	public class RawImage : MaskableGraphic {
 		public Texture texture { get; set; }
-		public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public override void SetNativeSize() {
-			if (texture) rectTransform.sizeDelta = new Vector2(texture.width * uvRect.width, texture.height * uvRect.height);
+			if (texture) rectTransform.sizeDelta = new Vector2(texture.width, texture.height);
 		}
 	}
 
@@ -102,7 +98,7 @@ namespace UnityEngine.UI {
 
 	public class ToggleGroup : UIBehaviour {
 		internal readonly List<Toggle> toggles = new List<Toggle>();
-		public bool allowSwitchOff { get; set; }
+		internal bool allowSwitchOff;
 		internal void NotifyToggleOn(Toggle toggle) {
 			foreach (var t in toggles.ToArray()) if (t != toggle && t.isOn) { bool keep = allowSwitchOff; allowSwitchOff = true; t.isOn = false; allowSwitchOff = keep; }
 		}
@@ -114,7 +110,6 @@ namespace UnityEngine.UI {
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public Graphic placeholder { get; set; }
-		public Text textComponent { get; set; }
 		public int characterLimit { get; set; }
 		string value = "";
 		public string text {
@@ -124,7 +119,6 @@ namespace UnityEngine.UI {
 				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 				if (v == this.value) return;
 				this.value = v;
-				if (textComponent) textComponent.text = v;
 				onValueChanged.Invoke(v);
 			}
 		}
@@ -144,13 +138,12 @@ namespace UnityEngine.UI {
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 		public RectTransform content { get; set; }
-		public RectTransform viewport { get; set; }
 		public bool horizontal { get; set; } = true;
 		public MovementType movementType { get; set; } = MovementType.Elastic;
 		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
 
-		RectTransform View { get { return viewport ? viewport : (RectTransform)transform; } }
+		RectTransform View { get { return (RectTransform)transform; } }
 		float GetNormalized(int axis) {
 			if (!content) return 0f;
 			float viewMin = View.rect.xMin, viewSize = View.rect.width, cMin = content.localPosition.x + content.rect.xMin, cSize = content.rect.width;
@@ -181,33 +174,13 @@ namespace UnityEngine.UI {
 
 	public class LayoutElement : UIBehaviour {
 		public float minHeight { get; set; } = -1f;
-		public float preferredWidth { get; set; } = -1f;
 		public float preferredHeight { get; set; } = -1f;
 	}
 
-	// Sizes its rectangle to the preferred size that a LayoutElement or Text on the same object gives.
+	// Its fit modes come from the prefab, which is not built here: the layout calls leave the size as it is.
 	public class ContentSizeFitter : UIBehaviour {
-		public enum FitMode { Unconstrained, PreferredSize = 2 }
-		public FitMode horizontalFit { get; set; }
-		public FitMode verticalFit { get; set; }
-		float Preferred(int axis) {
-			var le = GetComponent<LayoutElement>();
-			float p = le ? (axis == 0 ? le.preferredWidth : le.preferredHeight) : -1f;
-			var t = GetComponent<Text>();
-			if (p < 0 && t) p = axis == 0 ? t.preferredWidth : t.preferredHeight;
-			return p;
-		}
-		void Fit(int axis, FitMode mode) {
-			if (mode != FitMode.PreferredSize) return;
-			float p = Preferred(axis);
-			if (p < 0) return;
-			var rt = (RectTransform)transform;
-			var s = rt.sizeDelta;
-			if (axis == 0) s.x = p; else s.y = p;
-			rt.sizeDelta = s;
-		}
-		public virtual void SetLayoutHorizontal() { Fit(0, horizontalFit); }
-		public virtual void SetLayoutVertical() { Fit(1, verticalFit); }
+		public virtual void SetLayoutHorizontal() { }
+		public virtual void SetLayoutVertical() { }
 	}
 
 	public class CanvasScaler : UIBehaviour {

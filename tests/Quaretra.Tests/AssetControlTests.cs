@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Quaretra.Network.Model.Asset;
+using Quaretra.Network.Storage;
 using Xunit;
 
 namespace Quaretra.Tests
@@ -7,7 +9,7 @@ namespace Quaretra.Tests
 	public class AssetControlTests
 	{
 		[Fact]
-		public void DownloadsTheSetAndMusicWrapperFindsTheMusic()
+		public void ASecondLoadKeepsTheBuiltInTextAndMusicWrapperFindsTheMusic()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "quaretra-assets-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
@@ -23,19 +25,26 @@ namespace Quaretra.Tests
 
 				AssetControl.Address = new Uri(dir).AbsoluteUri + "/";
 				AssetControl.ForcedServerCode = null;
-				AssetControl.Open(false);
-				for (int i = 0; i < 1000 && AssetControl.State != AssetControl.STATE.Done && AssetControl.State != AssetControl.STATE.Except; i++)
+				// The built-in text as the splash opens it; the set does not list lcd.
+				Storage<long, LocaleData>.Open(new[] { new LocaleData { code64 = 60240001, enUS = "Terms" } }, v => v.code64, "Asset");
+				// Opened twice, as the title's retry after a failed download does.
+				for (int load = 0; load < 2; load++)
 				{
-					UnityEngine.Player.RunFrame();
-					Ext.Unity3D.Cdn.WWWFile.Update();   // SystemControl.Update steps the loads in the game
-					System.Threading.Thread.Sleep(5);
-				}
+					AssetControl.Open(false);
+					for (int i = 0; i < 1000 && AssetControl.State != AssetControl.STATE.Done && AssetControl.State != AssetControl.STATE.Except; i++)
+					{
+						UnityEngine.Player.RunFrame();
+						Ext.Unity3D.Cdn.WWWFile.Update();   // SystemControl.Update steps the loads in the game
+						System.Threading.Thread.Sleep(5);
+					}
 
-				Assert.Equal(AssetControl.STATE.Done, AssetControl.State);
-				Assert.Equal(70, AssetControl.InstalledAssetVersion);
-				MusicDataWrapper.Open();
-				Assert.NotNull(MusicDataWrapper.GetData(31));
-				Assert.Null(MusicDataWrapper.GetData(32));
+					Assert.Equal(AssetControl.STATE.Done, AssetControl.State);
+					Assert.Equal(70, AssetControl.InstalledAssetVersion);
+					Assert.Equal("Terms", LocaleControl.GetString(60240001, Language.enUS));
+					MusicDataWrapper.Open();
+					Assert.NotNull(MusicDataWrapper.GetData(31));
+					Assert.Null(MusicDataWrapper.GetData(32));
+				}
 			}
 			finally
 			{

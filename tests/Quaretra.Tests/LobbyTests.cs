@@ -75,7 +75,7 @@ namespace Quaretra.Tests
 				Assert.Equal(1000, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));
 				Assert.Equal(ScheduleStatus.COMPLETE, schedule.Status);
 				Assert.Equal(100, ProvideControl.GetData("all").FreeRhythmPoint);
-				Assert.NotEqual(1000, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));
+				Assert.Equal(-9006, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));   // the server stand-in's "already done"
 				Assert.Equal(100, ProvideControl.GetData("all").FreeRhythmPoint);
 				Assert.Equal(1000, TestServer.Call(cb => ScheduleControl.GetSchedule(cb)));
 				Assert.Equal(ScheduleStatus.COMPLETE, ScheduleControl.Map[1].Status);

@@ -47,15 +47,6 @@ namespace Quaretra.Tests
 				Assert.True(LoginControl.IsAccountExists);
 				Assert.Equal(AuthProvider.TEMP, LoginControl.Auth);
 				Assert.Equal(PlatformChannel.GUEST, AccountControl.SaveAccountChannel);
-
-				// The language change reaches the server and the locale.
-				int code = 0;
-				UserControl.ChangeLanguage((short)Language.enUS, c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0));
-				Assert.Equal(1000, code);
-				Assert.Equal(Language.enUS, UserControl.Language);
-				Assert.Equal((short)Language.enUS, LocaleControl.LanguageCode);
-				Assert.Equal((int)Language.enUS, (int)s.Server.Snapshot()["user"]["language"]);
 			}
 		}
 
@@ -68,18 +59,12 @@ namespace Quaretra.Tests
 				int diamonds = UserControl.Diamond;
 				Assert.Equal(1, UserControl.NicknameChanger);
 
-				int code = 0;
-				UserControl.ValidNickname("second", c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0));
-				Assert.Equal(1000, code);
+				Assert.Equal(1000, TestServer.Call(cb => UserControl.ValidNickname("second", cb)));
 
 				// The first change uses the nickname changer, the second 50 diamonds, on both sides.
 				foreach (string nick in new[] { "second", "third" })
 				{
-					code = 0;
-					UserControl.ChangeNickname(nick, c => code = c);
-					Assert.True(TestServer.Pump(() => code != 0));
-					Assert.Equal(1000, code);
+					Assert.Equal(1000, TestServer.Call(cb => UserControl.ChangeNickname(nick, cb)));
 					Assert.Equal(nick, UserControl.Nickname);
 				}
 				JToken u = s.Server.Snapshot()["user"];

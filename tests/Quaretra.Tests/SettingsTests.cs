@@ -15,10 +15,9 @@ namespace Quaretra.Tests
 				Assert.Equal("약관 동의", LocaleControl.GetString(6024L, LocaleType.Title, 0));
 
 				// The settings popup's language choice: the server accepts it, then the lookups follow it.
-				int code = 0;
-				UserControl.ChangeLanguage((short)Language.enUS, c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0));
-				Assert.Equal(1000, code);
+				Assert.Equal(1000, TestServer.Call(cb => UserControl.ChangeLanguage((short)Language.enUS, cb)));
+				Assert.Equal(Language.enUS, UserControl.Language);
+				Assert.Equal((int)Language.enUS, (int)s.Server.Snapshot()["user"]["language"]);
 				Assert.Equal("Ari", LocaleControl.GetString(1100L));
 				Assert.Equal("Privacy policy", LocaleControl.GetString(6024L, LocaleType.Message, 1));
 				Assert.Equal("Agree", LocaleControl.GetString(6024L, LocaleType.Button, 0));

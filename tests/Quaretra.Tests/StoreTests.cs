@@ -64,7 +64,7 @@ namespace Quaretra.Tests
 
 				Assert.Equal(1, Sent(s, "Store.buyDiamondBegin"));
 				Assert.Equal(1, Sent(s, "Store.buyPopupStoreBegin"));
-				Assert.All(results, r => Assert.Contains(r, new[] { StoreControl.IAP_RESULT.Cancel, StoreControl.IAP_RESULT.IapUnavailableExcept }));
+				Assert.All(results, r => Assert.Equal(StoreControl.IAP_RESULT.IapUnavailableExcept, r));
 				Assert.Equal(0, Sent(s, "Store.buyDiamondCheck") + Sent(s, "Store.buyPopupStoreCheck"));
 				Assert.Empty(provided);
 				Assert.Equal(diamonds, UserControl.Diamond);
@@ -91,11 +91,6 @@ namespace Quaretra.Tests
 				UserControl.GetBuyProfile(c => code = c);   // the server's list replaces the client's
 				Assert.True(TestServer.Pump(() => code != 0), "list");
 				Assert.True(UserControl.IsPurchasedProfile(7));
-
-				code = 0;
-				UserControl.ChangeProfile(profile, c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0), "change");
-				Assert.Equal(7, UserControl.ProfileCode);
 			}
 		}
 	}

@@ -38,7 +38,7 @@ namespace Mina
 		static int lastKey;
 		static Action<string> logWarning;
 
-		public static bool IsStartedUp { get; private set; }
+		static bool IsStartedUp { get; set; }
 
 		public string Uri { get; private set; }
 		public bool IsStream { get; private set; }

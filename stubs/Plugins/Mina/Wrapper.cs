@@ -16,7 +16,7 @@ namespace Mina.Wrapper
 
 		public static bool isBGM = true;
 		public static bool isEffectSound = true;
-		public static string FolderUri { get; private set; }
+		static string FolderUri { get; set; }
 		/** Volume for plays that give none; SetVolume(volume, true) changes it. */
 		public static float Volume = 1f;
 
@@ -109,7 +109,7 @@ namespace Mina.Wrapper
 	{
 		static readonly Dictionary<string, MiniAudio> sounds = new Dictionary<string, MiniAudio>();
 
-		public static string FolderUri { get; private set; }
+		static string FolderUri { get; set; }
 
 		public static void Create(string folderUri)
 		{

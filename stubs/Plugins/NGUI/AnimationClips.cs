@@ -1,5 +1,6 @@
 // Stand-in for the AnimationClips component (a legacy Animation with a list of clips to switch
-// between and an animation-event listener): it keeps the chosen clip and forwards events.
+// between and an animation-event listener): it keeps the chosen clip and the listener; no clip
+// plays here, so no event comes.
 using System;
 using UnityEngine;
 
@@ -23,11 +24,5 @@ public class AnimationClips : MonoBehaviour
 	public void RemoveAllEvents()
 	{
 		EventListener = null;
-	}
-
-	/** Called by the clips' animation events. */
-	public void OnAnimationEvent(int index)
-	{
-		if (null != EventListener) EventListener(index);
 	}
 }

@@ -108,7 +108,7 @@ public class UIBatchPolySprite : UIBatchSprite
 	}
 
 	/** Vertices per poly: four per quad, up to three quads. */
-	public int VertexMax = 12;
+	const int VertexMax = 12;
 
 	protected override SpriteCache CreateCache()
 	{
@@ -119,7 +119,7 @@ public class UIBatchPolySprite : UIBatchSprite
 /** Hands out the rendering order of the batches drawn in one frame. */
 public class UIBatchSpriteSorter : MonoBehaviour
 {
-	public int StartRenderQueue = 3000;
+	const int StartRenderQueue = 3000;
 	public int Order { get; private set; }
 
 	public void BeginUpdate()

@@ -11,12 +11,12 @@ public class UIAtlas : MonoBehaviour
 		public Rect outer;
 	}
 
-	public System.Collections.Generic.List<Sprite> spriteList = new System.Collections.Generic.List<Sprite>();
 	public Texture texture;
 
+	/** No atlas data is loaded here: no sprite is found. */
 	public Sprite GetSprite(string name)
 	{
-		return spriteList.Find(s => s.name == name);
+		return null;
 	}
 }
 

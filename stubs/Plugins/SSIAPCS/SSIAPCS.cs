@@ -1,6 +1,7 @@
 // Stand-in for the native in-app purchase bridge SSIAPCS (the store plug-in that src/SSP.cs drives). No store is
-// reachable here: billing is unavailable, a purchase ends as cancelled and no paid purchase is ever found.
-// States as SSP.cs reads them: 0 idle (IsDone); 102 products read; 222 cancelled; 304 no unfinished paid purchase.
+// reachable here: IsAvailable is always false, so SSP answers "unavailable" before any read or purchase flow starts
+// and nothing is ever paid. The flow members below exist because SSP calls them; their states are SSP.cs's:
+// 0 idle (IsDone); 102 products read; 222 cancelled; 304 no unfinished paid purchase.
 public static class SSIAPCS
 {
 	public static bool IsOpened { get; private set; }
