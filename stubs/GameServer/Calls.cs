@@ -1,4 +1,4 @@
-// Stand-in for the game's server: the 75 API calls of src/Network/Command, each answering the
+// Stand-in for the game's server: the API calls that the game makes through src/Network/Command, each answering the
 // result shape its command parses and applying the plain effect its name says to the state.
 using System;
 using System.Collections.Generic;
@@ -11,7 +11,7 @@ namespace GameServer
 	{
 		private static readonly HashSet<string> openCalls = new HashSet<string>
 		{
-			"Platform.getTimestamp", "Platform.getClientIP", "Account.createAuthentication", "Account.createAccount", "Account.login", "Account.findUser", "Account.findUserObjectID",
+			"Platform.getTimestamp", "Platform.getClientIP", "Account.createAuthentication", "Account.createAccount", "Account.login", "Account.findUser",
 		};
 
 		private Dictionary<string, Func<Call, JToken>> calls;
@@ -85,12 +85,6 @@ namespace GameServer
 			{
 				var a = st["account"] as JObject;
 				if (a == null || (int)a["sns"] != c.Int(0) || (string)a["snsKey"] != c.Str(1)) throw new ApiError(-5104, "no account linked to that SNS key");
-				return Authentication(a);
-			};
-			d["Account.findUserObjectID"] = c =>
-			{
-				var a = st["account"] as JObject;
-				if (a == null || (long)a["userObjectID"] != c.Long(0)) throw new ApiError(-5002, "no such user");
 				return Authentication(a);
 			};
 			d["Account.changeProfileImage"] = c => { User["profileCode"] = c.Long(0); User["nationCode"] = c.Int(1); return null; };
@@ -264,7 +258,8 @@ namespace GameServer
 				short music = (short)c.Int(0), diff = (short)c.Int(1);
 				var row = Row("msd", music);
 				Recharge();
-				Pay(PaidHeadphone, (int)row[new[] { "easyHeadphone", "normalHeadphone", "hardHeadphone" }[diff]]);
+				// The client spends headphones once the tutorial is complete (IngameLoadingScene: TutorialControl.IsCompleted).
+				if ((int)User["tutorialStep"] >= 2) Pay(PaidHeadphone, (int)row[new[] { "easyHeadphone", "normalHeadphone", "hardHeadphone" }[diff]]);
 				sessionId = NextId(); sessionMusic = music; sessionDiff = diff;
 				return new JObject { ["sessionID"] = sessionId };
 			};
@@ -280,7 +275,6 @@ namespace GameServer
 				User["tutorialStep"] = step;
 				return list;
 			};
-			d["Game.getRank"] = c => MusicRanking(c.Int(0), c.Int(1), 100);
 			d["Game.getRankTopHundred"] = c => MusicRanking(c.Int(0), c.Int(1), 100);
 			d["Game.getRankTopNMe"] = c =>
 			{
@@ -310,7 +304,6 @@ namespace GameServer
 				Record(music)["isBuy"] = true;
 				return null;
 			};
-			d["Game.giveUpChallenge"] = c => { sessionId = 0; return null; };
 
 			// ---- LeagueWeekly ----
 			d["LeagueWeekly.getRank"] = c =>
@@ -354,10 +347,9 @@ namespace GameServer
 			{
 				long code = c.Long(0);
 				var a = Arr("achievements").Children<JObject>().FirstOrDefault(x => (long)x["achievementCode"] == code);
-				if (a == null || (bool)a["isComplete"]) throw new ApiError(-14002, "no open achievement " + code);
+				if (a == null || (bool)a["isComplete"] || (long)a["value"] < (long)Row("amd", code)["value"]) throw new ApiError(-14002, "no open achievement " + code + " at its target");
 				var row = Row("amd", code);
 				var reward = new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "achievement"));
-				a["value"] = Math.Max((long)a["value"], (long)row["value"]);   // claimed: its value reached the target
 				// The chain goes on at the linked achievement; the last one stays complete.
 				long link = (long)row["achievementLink"];
 				if (link > 0 && link != code && Table("amd").Any(r => (long)r["code"] == link)) { a["achievementCode"] = link; a["isLast"] = !Table("amd").Any(r => (long)r["code"] == (long)Row("amd", link)["achievementLink"] && (long)r["code"] != link); }
@@ -374,10 +366,9 @@ namespace GameServer
 				return null;
 			};
 			d["PostBox.getMessageList"] = c => List(Arr("messages").Where(m => (int)m["status"] != 2).Select(m => m.DeepClone()));
-			d["PostBox.takeAttachment"] = c => new JArray(Take(Message(c.Long(0)), 0));
+			d["PostBox.takeAttachment"] = c => new JArray(Take(Message(c.Long(0))));
 			d["PostBox.takeAttachmentAll"] = c =>
-				List(Arr("messages").Children<JObject>().Where(m => (int)m["status"] != 2 && m["provideItem"].Type != JTokenType.Null && (long)m["expiredAt"] > Now && (int)m["provideItem"] != SelectCard).ToList().Select(m => Take(m, 0)));
-			d["PostBox.takeAttachmentSelectItem"] = c => new JArray(Take(Message(c.Long(0)), c.Long(1)));
+				List(Arr("messages").Children<JObject>().Where(m => (int)m["status"] != 2 && m["provideItem"].Type != JTokenType.Null && (long)m["expiredAt"] > Now && (int)m["provideItem"] != SelectCard).ToList().Select(Take));
 			d["PostBox.delete"] = c => { Message(c.Long(0)).Remove(); return null; };
 
 			// ---- Promotion ----
@@ -427,9 +418,9 @@ namespace GameServer
 				return null;
 			};
 			d["Store.buyDiamondBegin"] = c => BeginPurchase("dis", c.Int(0));
-			d["Store.buyDiamondCheck"] = c => CheckPurchase(c.Long(0), c.Str(1));
+			d["Store.buyDiamondCheck"] = c => CheckPurchase(c.Long(0));
 			d["Store.buyPopupStoreBegin"] = c => BeginPurchase("cos", c.Int(0));
-			d["Store.buyPopupStoreCheck"] = c => CheckPurchase(c.Long(0), c.Str(1));
+			d["Store.buyPopupStoreCheck"] = c => CheckPurchase(c.Long(0));
 			d["Store.isAvailablePopupStore"] = c =>
 			{
 				var o = new JObject();

@@ -22,19 +22,58 @@ namespace GameServer
 			if (nick == null || nick.Length < 2 || nick.Length > 12 || nick.Any(char.IsWhiteSpace)) throw new ApiError(-5001, "invalid nickname");
 		}
 
+		/// <summary>Advancement to the next level: only while it is open (canPromotion), and for free only when the
+		/// level-up missions are complete. The level then follows the exp as the client derives it.</summary>
 		private JArray LevelUp(Call c, bool buy)
 		{
 			var u = User;
-			int level = (int)u["level"];
-			var row = Row("urd", level);
-			if (!Table("urd").Any(r => (int)r["code"] == level + 1)) throw new ApiError(NotNow, "already at the top level");
+			var row = Row("urd", (int)u["level"]);
+			if (!(bool)u["canPromotion"]) throw new ApiError(NotNow, "advancement is not open");
+			if (!buy && Arr("levelUpMission").Any(m => !(bool)m["isComplete"])) throw new ApiError(NotNow, "a level-up mission is not complete");
 			if (buy) Pay(Category((long)row["missionPaymentType"]), (int)row["missionPrice"]);
-			var list = new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "advancement"));
-			u["level"] = level + 1;
 			u["canPromotion"] = false;
+			u["level"] = (int)Level((int)u["exp"], false)["code"];
 			foreach (JObject m in Arr("levelUpMission")) { m["count"] = 0; m["isComplete"] = false; }
-			c.Push("userLevelUp", level + 1, (long)u["lastHeadphoneCharge"]);
-			return list;
+			c.Push("userLevelUp", (int)u["level"], (long)u["lastHeadphoneCharge"]);
+			return new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "advancement"));
+		}
+
+		/// <summary>The level row of an accrued exp, as the client finds it (UserLevelDataWrapper.GetDataWithAccrueExp):
+		/// the first row in table order whose end (expAccrue + exp) is above the exp, or reaches it for the top row
+		/// (exp 0) or while advancement is open.</summary>
+		private JObject Level(int exp, bool canAdvancement)
+		{
+			return Table("urd").Children<JObject>().First(r =>
+			{
+				int end = (int)r["expAccrue"] + (int)r["exp"];
+				return (int)r["exp"] == 0 || canAdvancement ? exp <= end : exp < end;
+			});
+		}
+
+		/// <summary>Adds exp and answers how much was added. A level whose next level is of another star type needs
+		/// advancement: the exp stops at its end, the player may advance and canUserLevelUp is pushed; at the top
+		/// level (exp 0) it stops at its start. Crossing into a new level pushes userLevelUp.</summary>
+		private int AddExp(int amount)
+		{
+			var u = User;
+			if ((bool)u["canPromotion"]) return 0;
+			int exp = (int)u["exp"], level = (int)u["level"], target = exp + amount;
+			bool open = false;
+			foreach (JObject r in Table("urd").Children<JObject>().Where(r => (int)r["code"] >= level).OrderBy(r => (int)r["code"]))
+			{
+				int end = (int)r["expAccrue"] + (int)r["exp"];
+				if (target < end) break;
+				var next = Table("urd").Children<JObject>().FirstOrDefault(n => (int)n["code"] == (int)r["code"] + 1);
+				if (next != null && (int)next["starType"] == (int)r["starType"]) continue;
+				open = next != null;
+				target = end;
+				break;
+			}
+			u["exp"] = target;
+			u["level"] = (int)Level(target, open)["code"];
+			if (open) { u["canPromotion"] = true; current.Push("canUserLevelUp"); }
+			if ((int)u["level"] != level) current.Push("userLevelUp", (int)u["level"], (long)u["lastHeadphoneCharge"]);
+			return target - exp;
 		}
 
 		/// <summary>This month's check-ins as the client's AttendanceInfo reads them (a new month starts empty).</summary>
@@ -84,12 +123,14 @@ namespace GameServer
 		}
 
 		/// <summary>Records a finished stage of the started session: best score, grade by the miss rate against the
-		/// music's star limits (as IngameScene rates it), play count, statistics, the week's league scores and the music's reward.</summary>
+		/// music's star limits (as IngameScene rates it), play count, statistics, the week's league scores, the
+		/// missions' and achievements' progress, and the rewards: the music's item, the rhythm points and, for a
+		/// cleared stage, 50 exp per difficulty step (easy 50, normal 100, hard 150).</summary>
 		private JToken StageComplete(Call c)
 		{
 			if (sessionId == 0 || c.Long(0) != sessionId) throw new ApiError(NotFound, "no such stage session");
 			int score = c.Int(1), miss = c.Int(2), good = c.Int(3), perfect = c.Int(4), sPerfect = c.Int(5), combo = c.Int(6);
-			JArray.Parse(c.Str(7));
+			var hits = JArray.Parse(c.Str(7)).ToObject<List<int>>();
 			sessionId = 0;
 			var music = Row("msd", sessionMusic);
 			var r = Record(sessionMusic);
@@ -110,8 +151,55 @@ namespace GameServer
 			var week = (JObject)(st["leagueScores"] ?? (st["leagueScores"] = new JObject()));
 			string key = sessionMusic.ToString();
 			week[key] = Math.Max(week[key] == null ? 0 : (int)week[key], score);
+
+			// What the stage adds to a mission (a row of mid), as MissionControl.Record counts it: a clear (1 when every
+			// condition holds), special notes hit (by artist), judgements (by the kinds listed) or the total score.
+			int[] judged = { sPerfect, perfect, good, miss };
+			Func<long, int> count = code =>
+			{
+				var m = Row("mid", code);
+				var cond = string.IsNullOrEmpty((string)m["conditionScript"]) ? new JObject() : JObject.Parse((string)m["conditionScript"]);
+				switch ((int)m["type"])
+				{
+					case 0:
+						return cond.Properties().All(p => p.Name == "album" ? (int)p.Value == (int)music["albumCode"] : p.Name == "music" ? (int)p.Value == sessionMusic
+							: p.Name == "star" ? (int)p.Value <= stars - 1 : p.Name == "level" && (int)p.Value == sessionDiff) ? 1 : 0;
+					case 1: return hits.Select((n, i) => cond.Count == 0 ? n : cond.Properties().Any(p => p.Name == "artist" && (int)p.Value == i) ? n : 0).Sum();
+					case 2: return cond.Properties().Where(p => p.Name == "judgment" && (int)p.Value >= 0 && (int)p.Value < 4).Sum(p => judged[(int)p.Value]);
+					case 15: return score;
+					default: return 0;
+				}
+			};
+			// The level-up missions count while advancement is open (the client has their list only then).
+			var level = Row("urd", (int)User["level"]);
+			if ((bool)User["canPromotion"])
+				foreach (JObject m in Arr("levelUpMission").Children<JObject>().Where(m => !(bool)m["isComplete"]))
+				{
+					int slot = (int)m["num"] + 1, n = count((long)level["mission" + slot]);
+					long target = (long)level["missionValue" + slot];
+					if (n > 0) { m["count"] = Math.Min(target, (long)m["count"] + n); m["isComplete"] = (long)m["count"] >= target; }
+				}
+			foreach (JObject a in Arr("achievements").Children<JObject>().Where(a => !(bool)a["isComplete"]))
+			{
+				var row = Row("amd", (long)a["achievementCode"]);
+				int n = count((long)row["conditionCode"]);
+				if (n > 0) a["value"] = (bool)a["isLast"] && (long)a["value"] >= (long)row["value"] ? (long)row["value"] : (long)a["value"] + n;
+			}
+
 			// The music row's item column names what a cleared stage gives.
-			return music["item"] == null ? new JArray() : new JArray(GiveItem((long)music["item"], (int)music["rewardQuantity"], "stageComplete"));
+			var list = music["item"] == null ? new JArray() : new JArray(GiveItem((long)music["item"], (int)music["rewardQuantity"], "stageComplete"));
+			list.Add(Give(FreeRhythmPoint, RhythmPoints(score, good, perfect, sPerfect), "stageComplete"));
+			if (stars > 0) list.Add(Give(Exp, 50 * (sessionDiff + 1), "stageComplete"));
+			return list;
+		}
+
+		/// <summary>The rhythm points of a stage as the client's result computes them (IngameScene: GameMoney from
+		/// GameControl's RPBonus* values, the difficulty and the judgement that dominates).</summary>
+		private int RhythmPoints(int score, int good, int perfect, int sPerfect)
+		{
+			float judgement = perfect > sPerfect ? (good > perfect ? 0.5f : 1f) : good > sPerfect ? 0.5f : 2f;
+			float x = (float)score / 9000f + 275 + new[] { 30, 75, 150 }[sessionDiff] * judgement;
+			return (int)Math.Round(x + x) - (int)Math.Ceiling(x);
 		}
 
 		/// <summary>The rows of one music and difficulty: the seeded other players and this player's best score,
@@ -164,15 +252,19 @@ namespace GameServer
 			return t;
 		}
 
-		/// <summary>The name card statistics (StatisticsType 0..8) of this player, or the best score of a seeded player.</summary>
+		/// <summary>The name card statistics (StatisticsType 0..8) of this player, or the best score of a seeded player
+		/// (a ranker's best score, or a league rival's best score of the week).</summary>
 		private JArray Statistics(long objectId)
 		{
 			long now = Now;
 			if (objectId != (long)User["objectId"])
 			{
 				var p = Arr("rankers").Children<JObject>().FirstOrDefault(x => (long)x["objectId"] == objectId);
-				if (p == null) throw new ApiError(-5002, "no such user");
-				var top = ((JArray)p["scores"]).OrderByDescending(x => (int)x["score"]).FirstOrDefault();
+				var rival = ((JArray)st["league"]["ranking"]).Children<JObject>().FirstOrDefault(x => (long)x["objectId"] == objectId);
+				if (p == null && rival == null) throw new ApiError(-5002, "no such user");
+				var scores = p != null ? p["scores"].Children<JObject>()
+					: Enumerable.Range(1, 5).Select(i => new JObject { ["score"] = rival["score" + i], ["music"] = rival["music" + i + "ID"], ["updatedAt"] = rival["updatedAt"] });
+				var top = scores.OrderByDescending(x => (int)x["score"]).FirstOrDefault();
 				return new JArray(Stat(0, top == null ? 0 : (int)top["score"], top == null ? null : top["music"], top == null ? 0 : (long)top["updatedAt"]));
 			}
 			var recs = Arr("records").Children<JObject>().ToList();
@@ -202,14 +294,14 @@ namespace GameServer
 		}
 
 		/// <summary>Moves a message's attachment into the player's state; the message is then taken (status 2).</summary>
-		private JObject Take(JObject m, long selected)
+		private JObject Take(JObject m)
 		{
 			if (m["provideItem"].Type == JTokenType.Null) throw new ApiError(NotNow, "no attachment");
 			if ((long)m["expiredAt"] <= Now) throw new ApiError(NotNow, "message expired");
 			int item = (int)m["provideItem"];
-			if ((item == SelectCard) != (selected > 0)) throw new ApiError(BadParams, "a card is chosen only for a select-card attachment");
+			if (item == SelectCard) throw new ApiError(BadParams, "a select-card attachment is not taken without a card");
 			m["status"] = 2;
-			return Give(item, (int)m["quantity"], "postbox", selected);
+			return Give(item, (int)m["quantity"], "postbox");
 		}
 
 		private JObject Schedule(long progressId)
@@ -222,14 +314,14 @@ namespace GameServer
 		private int Count(string key, long code)
 		{
 			var e = Arr(key).Children<JObject>().FirstOrDefault(x => (long)x["code"] == code);
-			return e == null ? 0 : (int)(e["buyCount"] ?? e["count"]);
+			return e == null ? 0 : (int)e["buyCount"];
 		}
 
-		private void AddCount(string key, long code, string field = "buyCount")
+		private void AddCount(string key, long code)
 		{
 			var e = Arr(key).Children<JObject>().FirstOrDefault(x => (long)x["code"] == code);
-			if (e == null) Arr(key).Add(e = new JObject { ["code"] = code, [field] = 0 });
-			e[field] = (int)e[field] + 1;
+			if (e == null) Arr(key).Add(e = new JObject { ["code"] = code, ["buyCount"] = 0 });
+			e["buyCount"] = (int)e["buyCount"] + 1;
 		}
 
 		/// <summary>A game-money buy: pays the row's price (in payCategory, or the row's paymentType when -1) and gives
@@ -255,29 +347,13 @@ namespace GameServer
 			return id;
 		}
 
-		/// <summary>The second step: for a begun purchase and a store receipt, gives the product once. The receipt
-		/// cannot be checked with a store here (none can be had); an empty one is refused.</summary>
-		private JToken CheckPurchase(long id, string receipt)
+		/// <summary>The second step. No store can verify a receipt here, so the receipt of a begun purchase is refused
+		/// with -6019, which the client reads as an invalid purchase (StoreControl.IAP_ParseCheckCode), and nothing is given.</summary>
+		private JToken CheckPurchase(long id)
 		{
 			var ps = st["purchases"] as JObject;
-			var p = ps == null ? null : ps[id.ToString()] as JObject;
-			if (p == null) throw new ApiError(-6007, "no such purchase " + id);
-			if (string.IsNullOrEmpty(receipt)) throw new ApiError(BadParams, "no receipt");
-			ps.Remove(id.ToString());
-			string table = (string)p["table"];
-			int code = (int)p["code"];
-			var row = Row(table, code);
-			int quantity = (int)row["quantity"] + (int)row["bonusQuantity"];
-			var list = new JArray(row["item"] != null ? GiveItem((long)row["item"], quantity, "store") : Give(PaidDiamond, quantity, "store"));
-			var events = new JArray();
-			if (table == "cos") AddCount("popupStoreBuyCount", code);
-			else
-				foreach (JObject e in Table("die").Children<JObject>().Where(e => (int)e["diamondStoreCode"] == code))
-				{
-					AddCount("purchaseEvent", (long)e["code"], "count");
-					events.Add((short)(int)e["code"]);
-				}
-			return new JObject { ["recentProvidedList"] = list, ["effectedEvent"] = events };
+			if (ps == null || ps[id.ToString()] == null) throw new ApiError(-6007, "no such purchase " + id);
+			throw new ApiError(-6019, "the receipt cannot be verified");
 		}
 	}
 }

@@ -228,8 +228,8 @@ namespace GameServer
 				{
 					// -3009 (the client's ACCESSTOKEN_UNVALIDATE): not the token the last login gave.
 					if (!openCalls.Contains(name) && (token == null || headers["X-SuperStar-AccessToken"] != token)) throw new ApiError(-3009, "log in first");
-					var call = new Call { Params = paramz, Invoke = invoke, RemoteIp = remoteIp };
-					result = handler(call);
+					current = new Call { Params = paramz, Invoke = invoke, RemoteIp = remoteIp };
+					result = handler(current);
 				}
 				answer["code"] = Success;
 				answer["result"] = result ?? JValue.CreateNull();

@@ -13,6 +13,7 @@ namespace GameServer
 		private JObject seed;
 		private JObject st;
 		private string token;   // the access token the last login gave; null before a login
+		private Call current;   // the call being answered: where pushes go
 		private long sessionId;
 		private short sessionMusic, sessionDiff;
 		private readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
@@ -154,7 +155,7 @@ namespace GameServer
 			var p = new JObject { ["item"] = category, ["quantity"] = quantity, ["tag"] = tag };
 			string[] w;
 			if (Wallet.TryGetValue(category, out w)) { string k = IsPaid(category) ? w[0] : w[1]; u[k] = (int)u[k] + quantity; }
-			else if (category == Exp) u["exp"] = (int)u["exp"] + quantity;
+			else if (category == Exp) p["quantity"] = AddExp(quantity);
 			else if (category == NicknameChanger) u["nicknameChanger"] = (int)u["nicknameChanger"] + quantity;
 			else if (category == PassTicket) u["unlockTicket"] = (int)u["unlockTicket"] + quantity;
 			else if (category == CardInventoryExpand) u["maxCardInvenCount"] = (int)u["maxCardInvenCount"] + quantity;

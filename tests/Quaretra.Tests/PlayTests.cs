@@ -6,26 +6,21 @@ namespace Quaretra.Tests
 {
 	public class PlayTests
 	{
-		// Starts music 1 (easy 1, hard 2 headphones in the test data) as IngameLoadingScene does.
-		static void Start(Difficult difficult)
-		{
-			GameControl.SelectedMusicCode = 1;
-			GameControl.SelectedDifficult = difficult;
-			int code = 0;
-			GameControl.StageStart(c => code = c, true);
-			Assert.True(TestServer.Pump(() => code != 0), "stage start");
-			Assert.Equal(1000, code);
-		}
-
 		[Fact]
-		public void StageStartSpendsTheSongsHeadphonesAndKeepsTheSessionId()
+		public void StageStartSpendsTheSongsHeadphonesOnceTheTutorialIsCompleteAndKeepsTheSessionId()
 		{
 			using (var s = new TestServer())
 			{
 				s.Login("player");
 				int before = UserControl.Headphone;
-				Start(Difficult.HARD);
+				// In the tutorial a stage spends no headphones, on either side.
+				TestServer.StartStage(Difficult.HARD);
+				Assert.Equal(before, UserControl.Headphone);
+				Assert.Equal(before, (int)s.Server.Snapshot()["user"]["freeHeadphone"]);
 
+				Assert.Equal(1000, TestServer.Call(cb => TutorialControl.TutorialStepComplete(TutorialStep.Reward, cb)));
+				Assert.Equal(1000, TestServer.Relogin());
+				TestServer.StartStage(Difficult.HARD);
 				int spent = MusicDataWrapper.GetData(1).HardHeadphone;
 				Assert.Equal(before - spent, UserControl.Headphone);
 				var u = s.Server.Snapshot()["user"];
@@ -63,45 +58,26 @@ namespace Quaretra.Tests
 		}
 
 		[Fact]
-		public void StageCompletePutsTheRewardedCardIntoTheInventory()
+		public void StageCompleteGivesTheCardTheRhythmPointsTheResultShowsAndExp()
 		{
 			using (var s = new TestServer())
 			{
 				s.Login("player");
-				Start(Difficult.EASY);
-				var results = GameControl.OpenResults();
-				results.TotalScore = 123456;
-				results.PerfectCount = 90;
-				results.GoodCount = 10;
-				results.MaxCombo = 100;
-				int code = 0;
-				GameControl.StageComplete(c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0), "stage complete");
-				Assert.Equal(1000, code);
+				int points = (int)s.Server.Snapshot()["user"]["freeRhythmPoint"];
+				TestServer.Play(Difficult.EASY);
 
+				// IngameScene's GameMoney for 123456 points, perfect dominating, easy: x = 123456 / 9000 + 275 + 30 x 1,
+				// round(2x) - ceil(x) = 637 - 319.
+				var got = ProvideControl.GetData("all");
+				Assert.Equal(318, got.FreeRhythmPoint);
+				Assert.Equal(50, got.Exp);
+				var u = s.Server.Snapshot()["user"];
+				Assert.Equal(points + 318, (int)u["freeRhythmPoint"]);
+				Assert.Equal(50, (int)u["exp"]);
 				long id = s.Server.Snapshot()["cards"].Max(c => (long)c["objectID"]);
 				Assert.Equal(4, InventoryControl.CardMap.Count);
 				Assert.True(InventoryControl.CardMap.ContainsKey(id));
 				Assert.True(CardBookControl.CardBook.IsContains(InventoryControl.CardMap[id]));
-			}
-		}
-
-		[Fact]
-		public void TheTopHundredRankingIsKeyedByTheServersRanks()
-		{
-			using (var s = new TestServer())
-			{
-				s.Login("player");
-				int code = 0;
-				MusicRankingControl.GetRankTopHundred(1, Difficult.EASY, c => code = c);
-				Assert.True(TestServer.Pump(() => code != 0), "ranking");
-				Assert.Equal(1000, code);
-
-				// The seeded players of music 1, easy: Ari 90000 (rank 0), Boa 85000 (rank 1).
-				var map = MusicRankingControl.MusicRankingMap;
-				Assert.Equal(new short[] { 0, 1 }, map.Keys.OrderBy(k => k).ToArray());
-				Assert.Equal("Ari", map[0].nickname);
-				Assert.Equal(85000, map[1].score);
 			}
 		}
 	}

@@ -44,9 +44,15 @@ namespace Quaretra.Tests
 				Assert.False(last.IsReceive);
 				MyRoomControl.CheckNewMark();   // as the lobby does when it opens: the mark is static and outlives a login
 				Assert.False(AchievementControl.IsNewMark);
-				for (int i = 0; i < 3; i++) MissionControl.Record();
+				// Below its target the server refuses the claim with the code AchievementPresenter reads as "not complete".
+				Assert.Equal(-14002, TestServer.Call(cb => AchievementControl.GetReward(last, cb)));
+				for (int i = 0; i < 3; i++) TestServer.Play(Difficult.EASY);   // each reports a clear (MissionControl.Record)
 				Assert.True(last.IsReceive);
 				Assert.True(AchievementControl.IsNewMark);
+				// The server counted the same clears: a new login reads them back.
+				Assert.Equal(1000, TestServer.Relogin());
+				last = AchievementControl.Map[3];
+				Assert.True(last.IsReceive);
 
 				int diamond = (int)s.Server.Snapshot()["user"]["freeDiamond"];
 				Assert.Equal(1000, TestServer.Call(cb => AchievementControl.GetReward(last, cb)));
@@ -54,7 +60,7 @@ namespace Quaretra.Tests
 				Assert.Same(last, AchievementControl.DisplayList.Last());   // done items go after the open ones
 				Assert.Equal(10, ProvideControl.GetData("all").FreeDiamond);
 				Assert.Equal(diamond + 10, (int)s.Server.Snapshot()["user"]["freeDiamond"]);
-				// Done: a second claim is refused with the code AchievementPresenter reads as "not complete".
+				// Done: a second claim is refused the same way.
 				Assert.Equal(-14002, TestServer.Call(cb => AchievementControl.GetReward(last, cb)));
 				Assert.Equal(10, ProvideControl.GetData("all").FreeDiamond);
 			}

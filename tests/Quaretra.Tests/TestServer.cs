@@ -40,11 +40,11 @@ namespace Quaretra.Tests
 		}
 
 		/// <summary>Runs a call that answers with a code and waits for the answer.</summary>
-		public static int Call(Action<Action<int>> call)
+		public static int Call(Action<Action<int>> call, int maxFrames = 1000)
 		{
 			int code = 0;
 			call(c => code = c);
-			Assert.True(Pump(() => code != 0), "no answer");
+			Assert.True(Pump(() => code != 0, maxFrames), "no answer");
 			return code;
 		}
 
@@ -69,10 +69,34 @@ namespace Quaretra.Tests
 			LoginControl.SignUp(0, nickname, 0, c => code = c);
 			Assert.True(Pump(() => code != 0), "sign-up");
 			Assert.Equal(1000, code);
-			code = 0;
-			LoginControl.LoginAuto((c, list) => code = c);
-			Assert.True(Pump(() => code != 0, 3000), "login");
-			Assert.Equal(1000, code);
+			Assert.Equal(1000, Relogin());
+		}
+
+		/// <summary>The saved account's login, as the title does it.</summary>
+		public static int Relogin()
+		{
+			return Call(cb => LoginControl.LoginAuto((c, list) => cb(c)), 3000);
+		}
+
+		/// <summary>Starts a stage of music 1 as IngameLoadingScene does: headphones are spent once the tutorial is complete.</summary>
+		public static void StartStage(Difficult difficult)
+		{
+			GameControl.SelectedMusicCode = 1;
+			GameControl.SelectedDifficult = difficult;
+			Assert.Equal(1000, Call(cb => GameControl.StageStart(cb, GameControl.PlayMode == GameControl.PLAYMODE_TYPE.Game && TutorialControl.IsCompleted)));
+		}
+
+		/// <summary>A stage of music 1 started and reported: 123456 points, 90 perfect, 10 good, no miss.</summary>
+		public static void Play(Difficult difficult, int specialNotes = 0)
+		{
+			StartStage(difficult);
+			var results = GameControl.OpenResults();
+			results.TotalScore = 123456;
+			results.PerfectCount = 90;
+			results.GoodCount = 10;
+			results.MaxCombo = 100;
+			results.SpecialNoteCount.Add(specialNotes);
+			Assert.Equal(1000, Call(cb => GameControl.StageComplete(cb)));
 		}
 
 		public void Dispose()

@@ -7,14 +7,6 @@ namespace Quaretra.Tests
 {
 	public class TutorialTests
 	{
-		static int Await(System.Action<System.Action<int>> call)
-		{
-			int code = 0;
-			call(c => code = c);
-			Assert.True(TestServer.Pump(() => code != 0, 3000));
-			return code;
-		}
-
 		[Fact]
 		public void ProfileStepReachesTheServerAndRegistersTheRewardedCards()
 		{
@@ -25,8 +17,8 @@ namespace Quaretra.Tests
 				int before = InventoryControl.CardMap.Count;
 
 				// The profile step as TutorialProfilePresenter sends it: the profile and nation, then step 0.
-				Assert.Equal(1000, Await(cb => AccountCommand.changeProfileImage(h => cb(h.code), 1, 0)));
-				Assert.Equal(1000, Await(cb => TutorialControl.TutorialStepComplete(TutorialStep.ProfileSetting, cb)));
+				Assert.Equal(1000, TestServer.Call(cb => AccountCommand.changeProfileImage(h => cb(h.code), 1, 0), 3000));
+				Assert.Equal(1000, TestServer.Call(cb => TutorialControl.TutorialStepComplete(TutorialStep.ProfileSetting, cb), 3000));
 
 				JObject st = s.Server.Snapshot();
 				Assert.Equal((int)TutorialStep.ProfileSetting, (int)st["user"]["tutorialStep"]);
@@ -40,23 +32,15 @@ namespace Quaretra.Tests
 
 				// The step follows the player's: the next login reads step 0, then the skip and reward steps complete it,
 				// and a completed player's login fetches the league.
-				Assert.Equal(1000, Relogin());
+				Assert.Equal(1000, TestServer.Relogin());
 				Assert.Equal(TutorialStep.ProfileSetting, TutorialControl.Step);
 				Assert.False(TutorialControl.IsCompleted);
-				Assert.Equal(1000, Await(cb => TutorialControl.TutorialStepComplete(TutorialStep.AutoSync, cb)));
-				Assert.Equal(1000, Await(cb => TutorialControl.TutorialStepComplete(TutorialStep.Reward, cb)));
-				Assert.Equal(1000, Relogin());
+				Assert.Equal(1000, TestServer.Call(cb => TutorialControl.TutorialStepComplete(TutorialStep.AutoSync, cb), 3000));
+				Assert.Equal(1000, TestServer.Call(cb => TutorialControl.TutorialStepComplete(TutorialStep.Reward, cb), 3000));
+				Assert.Equal(1000, TestServer.Relogin());
 				Assert.True(TutorialControl.IsCompleted);
 				Assert.Contains("LeagueWeekly.getRank", s.Server.CallLog.Reverse().TakeWhile(n => n != "Account.login"));
 			}
-		}
-
-		static int Relogin()
-		{
-			int code = 0;
-			LoginControl.LoginAuto((c, list) => code = c);
-			Assert.True(TestServer.Pump(() => code != 0, 3000));
-			return code;
 		}
 	}
 }
