@@ -347,8 +347,9 @@ namespace GameServer
 			{
 				long code = c.Long(0);
 				var a = Arr("achievements").Children<JObject>().FirstOrDefault(x => (long)x["achievementCode"] == code);
-				if (a == null || (bool)a["isComplete"] || (long)a["value"] < (long)Row("amd", code)["value"]) throw new ApiError(-14002, "no open achievement " + code + " at its target");
+				if (a == null || (bool)a["isComplete"]) throw new ApiError(-14002, "no open achievement " + code);
 				var row = Row("amd", code);
+				if ((long)a["value"] < (long)row["value"]) throw new ApiError(-14002, "achievement " + code + " below its target");
 				var reward = new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "achievement"));
 				// The chain goes on at the linked achievement; the last one stays complete.
 				long link = (long)row["achievementLink"];
