@@ -381,8 +381,7 @@ namespace GameServer
 			d["Schedule.getScheduleReward"] = c =>
 			{
 				var s = Schedule(c.Long(0));
-				// The client counts the progress itself and never sends it; the reward is taken on its word.
-				if ((int)s["status"] == 0 || (int)s["status"] == 3) throw new ApiError(NotNow, "schedule not open or already rewarded");
+				if ((int)s["status"] != 2) throw new ApiError(NotNow, "schedule not reached or already rewarded");
 				var row = Row("sdd", (long)s["code"]);
 				s["status"] = 3;
 				var list = new JArray(GiveItem((long)row["item"], (int)row["rewardQuantity"], "schedule"));

@@ -124,7 +124,7 @@ namespace GameServer
 
 		/// <summary>Records a finished stage of the started session: best score, grade by the miss rate against the
 		/// music's star limits (as IngameScene rates it), play count, statistics, the week's league scores, the
-		/// missions' and achievements' progress, and the rewards: the music's item, the rhythm points and, for a
+		/// missions', achievements' and schedules' progress, and the rewards: the music's item, the rhythm points and, for a
 		/// cleared stage, 50 exp per difficulty step (easy 50, normal 100, hard 150).</summary>
 		private JToken StageComplete(Call c)
 		{
@@ -184,6 +184,14 @@ namespace GameServer
 				var row = Row("amd", (long)a["achievementCode"]);
 				int n = count((long)row["conditionCode"]);
 				if (n > 0) a["value"] = (bool)a["isLast"] && (long)a["value"] >= (long)row["value"] ? (long)row["value"] : (long)a["value"] + n;
+			}
+			// Schedules in progress move as the client's Schedule.IncreaseValue does: clamped at the row's value, which
+			// makes them ready for their reward.
+			foreach (JObject sc in Arr("schedules").Children<JObject>().Where(x => (int)x["status"] == 1))
+			{
+				var row = Row("sdd", (long)sc["code"]);
+				int n = count((long)row["conditionCode"]);
+				if (n > 0) { sc["progress"] = Math.Min((int)row["value"], (int)sc["progress"] + n); if ((int)sc["progress"] >= (int)row["value"]) sc["status"] = 2; }
 			}
 
 			// The music row's item column names what a cleared stage gives.

@@ -90,6 +90,7 @@ namespace Quaretra.Tests
 				var card = BuyCards(1)[0];
 				var album = InventoryControl.GetAlbum(card.Data.AlbumCode);
 				int slot = card.Data.ArtistData.Index;
+				Assert.True(card.Data.ArtistData.Birthday.Year > 1970);   // the card info shows it (InventoryScene)
 				var old = album.Cards[slot];
 				int full = album.Bonus;
 

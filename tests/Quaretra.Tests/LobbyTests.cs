@@ -60,23 +60,31 @@ namespace Quaretra.Tests
 		}
 
 		[Fact]
-		public void AScheduleRewardIsPaidOnce()
+		public void AScheduleCountsClearedStagesAcrossALoginAndIsPaidOnceReached()
 		{
 			using (var s = new TestServer())
 			{
 				s.Login();
+				// A cleared stage feeds the MUSIC_CLEAR schedules (ScheduleDataWrapper: mission 0) on both sides.
+				TestServer.Play(Difficult.EASY);
+				Assert.Equal(1000, TestServer.Relogin());
 				var schedule = ScheduleControl.Map[1];
+				Assert.Equal(new[] { 1, 1 }, new[] { schedule.Value, ScheduleControl.Map[2].Value });
 				Assert.Equal(ScheduleStatus.PROGRESS, schedule.Status);
-				// Clearing a song feeds the MUSIC_CLEAR schedules (ScheduleDataWrapper: mission 0).
-				for (int i = 0; i < schedule.ValueMax; i++) MissionControl.Record();
+				int points = (int)s.Server.Snapshot()["user"]["freeRhythmPoint"];
+				Assert.Equal(-9006, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));   // below its target
+				Assert.Equal(points, (int)s.Server.Snapshot()["user"]["freeRhythmPoint"]);
+
+				TestServer.Play(Difficult.EASY);
+				TestServer.Play(Difficult.EASY);
 				Assert.Equal(ScheduleStatus.BEFORE_REWARD, schedule.Status);
 				Assert.True(ScheduleControl.IsNewMark);
-
+				points = (int)s.Server.Snapshot()["user"]["freeRhythmPoint"];
 				Assert.Equal(1000, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));
 				Assert.Equal(ScheduleStatus.COMPLETE, schedule.Status);
 				Assert.Equal(100, ProvideControl.GetData("all").FreeRhythmPoint);
-				Assert.Equal(-9006, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));   // the server stand-in's "already done"
-				Assert.Equal(100, ProvideControl.GetData("all").FreeRhythmPoint);
+				Assert.Equal(-9006, TestServer.Call(cb => ScheduleControl.GetReward(schedule, cb)));   // already done
+				Assert.Equal(points + 100, (int)s.Server.Snapshot()["user"]["freeRhythmPoint"]);
 				Assert.Equal(1000, TestServer.Call(cb => ScheduleControl.GetSchedule(cb)));
 				Assert.Equal(ScheduleStatus.COMPLETE, ScheduleControl.Map[1].Status);
 
