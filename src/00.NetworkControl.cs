@@ -320,9 +320,9 @@ namespace Quaretra
 			{
 				Network.Command.PlatformCommand.getClientIP(delegate (Client.NetworkHandler handle, string ipAddress)
 				{
-					// Contains is a plain substring test on PermitList, so an address that is part
-					// of a longer listed address also matches.
-					if (handle.isSucceed && PermitList.Contains(ipAddress))
+					// The address must appear in PermitList as a whole entry, not as part of a
+					// longer listed address; an empty address never matches.
+					if (handle.isSucceed && IsPermittedAddress(PermitList, ipAddress))
 					{
 						NetworkControl.NoticeAddress = string.Empty;
 					}
@@ -336,6 +336,26 @@ namespace Quaretra
 				if (callback != null)
 					callback();
 			}
+		}
+
+		private static bool IsPermittedAddress(string list, string ip)
+		{
+			if (string.IsNullOrEmpty(list) || string.IsNullOrEmpty(ip)) return false;
+			int i = list.IndexOf(ip, System.StringComparison.Ordinal);
+			while (i >= 0)
+			{
+				int end = i + ip.Length;
+				bool startOk = i == 0 || IsAddressChar(list[i - 1]) == false;
+				bool endOk = end == list.Length || IsAddressChar(list[end]) == false;
+				if (startOk && endOk) return true;
+				i = list.IndexOf(ip, i + 1, System.StringComparison.Ordinal);
+			}
+			return false;
+		}
+
+		private static bool IsAddressChar(char c)
+		{
+			return char.IsLetterOrDigit(c) || c == '.' || c == ':';
 		}
 
 
