@@ -104,12 +104,13 @@ namespace Quaretra {
             private AchievementData data;
             private DownloadPath iconSmallPath;
             private DownloadPath iconLargePath;
+            private AchievementDataWrapper.Data nextData;
 
             public Data(AchievementData data): base(data) {
                 this.data = data;
 
                 // This lookup runs while Open is still filling Map, so it returns null when the
-                // linked achievement has not been added yet.
+                // linked achievement has not been added yet; NextData looks it up again then.
                 NextData = AchievementDataWrapper.GetData(this.data.achievementLink);
                 MissionData = MissionDataWrapper.GetData(this.data.conditionCode);
             }
@@ -123,7 +124,13 @@ namespace Quaretra {
             }
 
             public AchievementDataWrapper.Data NextData {
-                get; private set;
+                get {
+                    if(nextData == null) {
+                        nextData = AchievementDataWrapper.GetData(this.data.achievementLink);
+                    }
+                    return nextData;
+                }
+                private set { nextData = value; }
             }
 
             public string Name {
