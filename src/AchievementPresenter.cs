@@ -41,10 +41,18 @@ namespace Quaretra
 		{
 			try
 			{
-				// The button name must parse to an index into DisplayList; a parse failure or bad
-				// index is logged as a warning.
+				// The button name must parse to a row index, counted over the non-null DisplayList
+				// entries; a parse failure is logged as a warning.
 				int index = int.Parse(go.name);
-				Achievement achievement = AchievementControl.DisplayList[index];
+				Achievement achievement = null;
+				for (int loop = 0, row = -1; loop < AchievementControl.DisplayList.Count; ++loop)
+				{
+					if (null != AchievementControl.DisplayList[loop] && ++row == index)
+					{
+						achievement = AchievementControl.DisplayList[loop];
+						break;
+					}
+				}
 				if (null != achievement)
 				{
 					Mina.Wrapper.SoundFx.Play(AssetPathControl.SOUND_BUTTON_NORMAL);
