@@ -100,7 +100,7 @@ namespace Quaretra
 
             sbPath.Length = 0;
             // Path.GetDirectoryName folds "//" to "/" and may use "\" on some platforms. The two
-            // steps after this put back "/" separators and the double slash after "http:".
+            // steps after this put back "/" separators and the double slash after "http:" or "https:".
             sbPath.Append(Path.GetDirectoryName(url));
             sbPath.Append("/").Append(Path.GetFileNameWithoutExtension(url));
             sbPath.Append("_").Append(suffix);
@@ -109,6 +109,10 @@ namespace Quaretra
             if (sbPath.ToString().Contains("http://") == false)
             {
                 sbPath.Replace("http:/", "http://");
+            }
+            if (sbPath.ToString().Contains("https://") == false)
+            {
+                sbPath.Replace("https:/", "https://");
             }
             return sbPath.ToString();
         }
