@@ -54,8 +54,8 @@ namespace Quaretra
             Param param = paramBuffer as Param;
 
             DateTime now = TimeControl.CurrentTime;
-            // forceOpened is checked only when IsValid fails, so a forced open still needs a valid
-            // state to fetch fresh attendance info first.
+            // With a valid state fresh attendance info is fetched first, forced or not; otherwise
+            // only forceOpened opens the calendar.
             if (AttendanceControl.IsValid(now))
             {
                 // Display lists are rebuilt before the server call so the popup reads lists that
@@ -79,7 +79,7 @@ namespace Quaretra
                     // Looked up by calendar day of the month, so day 5 finds the item for the 5th
                     // of the current month.
                     AttendanceControl.AttendanceItem today = AttendanceControl.Find(now.Day);
-                    if (today != null && !today.IsTakeReward)
+                    if ((today != null && !today.IsTakeReward) || param.forceOpened)
                     {
                         OpenAttendancePopup();
                     }
@@ -121,12 +121,12 @@ namespace Quaretra
         {
             DateTime now = TimeControl.CurrentTime;
 
-            // Null entries are skipped here, but a non-null entry with a null Product is not.
+            // Null entries and entries with a null Product are skipped here.
             int size = AttendanceConsecutiveDataWrapper.DisplayList.Count;
             for (int i = 0; i < size; i++)
             {
                 AttendanceConsecutiveDataWrapper.Data data = AttendanceConsecutiveDataWrapper.DisplayList[i];
-                if (data == null)
+                if (data == null || data.Product == null)
                 {
                     continue;
                 }
