@@ -27,7 +27,7 @@ namespace Quaretra
 		protected Image bottom = null;
 		// 画面サイズ
 		[SerializeField]
-		protected Rect screenSize = Rect.MinMaxRect(-320f, 240f, 320f, -240f);
+		protected Rect screenSize = Rect.MinMaxRect(-320f, -240f, 320f, 240f);
 		// ベゼルサイズ
 		[SerializeField]
 		protected int bezelMinSize = 1000;
