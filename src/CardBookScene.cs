@@ -224,8 +224,8 @@ namespace Quaretra
 			if (album != null)
 			{
 				var theme = album.ThemeList[selectedThemeIndex];
-				// When switching themes, selectedArtistIndex is kept, so the new theme must have
-				// at least that many artists.
+				// When switching themes, selectedArtistIndex is kept if the new theme has that
+				// many artists, and reset to 0 otherwise.
 				var artist = theme.ArtistList[selectedArtistIndex];
 				var param = new CardBookDetailView.Param();
 				param.albumPath = album.Data.ImageLargePath;
@@ -374,6 +374,10 @@ namespace Quaretra
 				themeIndex = themeIndex >= selectedAlbum.ThemeList.Count ? 0 : themeIndex;
 			}
 			selectedThemeIndex = themeIndex;
+			if (selectedArtistIndex >= selectedAlbum.ThemeList[themeIndex].ArtistList.Count)
+			{
+				selectedArtistIndex = 0;
+			}
 			SetStateDetail(-1);
 		}
 	
