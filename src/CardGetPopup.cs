@@ -96,7 +96,7 @@ namespace Quaretra
         private AppearCardUnitView[] buffers;
 
         /// <summary>
-        /// Number of random-comparer sort passes that are applied to unitParams.
+        /// Number of random shuffle passes that are applied to unitParams.
         /// </summary>
         [SerializeField]
         private int shuffleCount = 5;
@@ -164,11 +164,17 @@ namespace Quaretra
             btnInfo.Text = p.btnInfoText;
             btnEquip.Text = p.btnEquipText;
 
-            // The comparer returns -1, 0 or 1 at random. This mixes the order but gives no uniform
-            // shuffle, and repeated passes increase the mixing.
+            // Each pass swaps every entry with a random entry at or before it, which mixes the
+            // order in place.
             for (var i = 0; i < shuffleCount; ++i)
             {
-                p.unitParams.Sort((l, r) => UnityEngine.Random.Range(-1, 2));
+                for (var j = p.unitParams.Count - 1; j > 0; --j)
+                {
+                    var k = UnityEngine.Random.Range(0, j + 1);
+                    var tmp = p.unitParams[j];
+                    p.unitParams[j] = p.unitParams[k];
+                    p.unitParams[k] = tmp;
+                }
             }
 
             // Finds the highest previous grade among the cards. The pack opening animation
