@@ -545,6 +545,7 @@ namespace Quaretra
                 // starts at 1, and the high score is stored under the first graded difficulty
                 // only.
                 record = new Record();
+                record.musicID = musicCode;
                 if (easyGrade.HasValue)
                 { 
                     record.easyHighscore = score;
