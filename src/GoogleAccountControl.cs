@@ -75,6 +75,7 @@ public class GoogleAccountControl : IPlatformAccount
     public void SignOut()
     {
         GoogleSignIn.DefaultInstance.SignOut();
+        user = new GoogleSignInUser();
     }
 
     public static string RequstGetUserUniqueID()
@@ -103,8 +104,8 @@ public class GoogleAccountControl : IPlatformAccount
         {
             if (user != null)
             {
-                // Checks the user object saved at the last successful sign-in. SignOut does not
-                // clear it, so this can stay true after a sign-out.
+                // Checks the user object saved at the last successful sign-in. SignOut resets it
+                // to an empty user.
                 return !string.IsNullOrEmpty(user.UserId) ? true : false;
             }
             else
