@@ -156,8 +156,8 @@ namespace Quaretra
                 if (null != contentsJArrayUS)
                     contentsListUS = contentsJArrayUS.ToObject<List<Contents>>();
     
-                // Registers the image paths for the current language only, using the Korean list's
-                // count for both languages.
+                // Registers the image paths for the current language only, using that language's
+                // list count.
                 for(int i=0; i<ContentsCount; i++)
                     AssetControl.AddDownloadPath(ContentsImagePath[i]);
             }
@@ -203,9 +203,8 @@ namespace Quaretra
 
             public int ContentsCount
             {
-                // Count always comes from the Korean list, so the US image loop reads out of range
-                // if the US list is shorter.
-                get { return contentsListKR.Count; }
+                // Count comes from the list of the current language.
+                get { return ContentsList.Count; }
             }
 
             public List<Contents> ContentsList
