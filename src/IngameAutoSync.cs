@@ -583,8 +583,6 @@ namespace Quaretra
 					AutoSyncWaitingStep = 1;
 					CalculateTotalSyncSec();
 					AppearTotalSync(true);
-
-					SetState(STATE.Step8_Great);
 				}
 				else if (1 == AutoSyncWaitingStep && 0.5f <= delta)
 				{
