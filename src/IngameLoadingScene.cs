@@ -1046,6 +1046,8 @@ public partial class IngameLoadingScene : Scene {
         // Notes Instance //
         UnityEngine.Random.seed = (int) DateTime.Now.Ticks;
         int retryCount = 0;
+        // Only Count-2 distinct single notes can be picked, so the quota cannot exceed that.
+        noteCapacity = Math.Min( noteCapacity, Math.Max( 0, Datas.LoadedSingleNotes.Count - 2 ) );
         for ( int noteCount = 0; noteCount < noteCapacity; ++noteCount ) {
             // The int overload of Range excludes its maximum, so the picks fall in 1..Count-2. The
             // first and last single notes are never picked.
