@@ -184,7 +184,7 @@ namespace Quaretra {
         // Example: 10.4, 10.4, 10.2 give 10, 11, 10 (sum 31), where plain rounding gives 10, 10,
         // 10 (sum 30).
         iMemberScore = (int)(view.Score.MemberScores[i] + dErr + 0.5);
-        dErr = view.Score.MemberScores[i] - iMemberScore;
+        dErr = view.Score.MemberScores[i] + dErr - iMemberScore;
         memberScore.Add(iMemberScore);
       }
 
