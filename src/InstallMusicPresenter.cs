@@ -57,6 +57,10 @@ namespace Quaretra
 						{
 							OpenInstallMusicPopup(musidData);
 						}
+						else
+						{
+							Close(false);
+						}
 					}
 				);
 				return;
