@@ -70,8 +70,8 @@ namespace Quaretra
 				{
 					LoadingIndicator.Complete();
 
-					// 1000 is success and -6001 is a diamond shortage; any other code leaves the
-					// presenter open with no popup.
+					// 1000 is success and -6001 is a diamond shortage; any other code closes the
+					// presenter.
 					if (responseCode == 1000)
 					{
 						OpenExpandDonePopup(code, prevCount, UserControl.CardInvenMaxCount);
@@ -85,6 +85,10 @@ namespace Quaretra
 								// whether the user accepted it.
 								Close(isOk);
 							});
+					}
+					else
+					{
+						Close(false);
 					}
 				});
 		}
