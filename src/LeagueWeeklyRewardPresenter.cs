@@ -118,8 +118,8 @@ namespace Quaretra
 
 		void OpenResultPopup(LeagueWeeklyControl.Reward reward)
 		{
-			// ranking may be null, but GetRankingItemViewParam dereferences it when the class
-			// changed.
+			// ranking may be null; the result popup is then skipped, as GetRankingItemViewParam
+			// dereferences it.
 			LeagueWeeklyControl.RewardRanking ranking = reward.MyRanking;
 			if (ranking != null)
 			{
@@ -135,7 +135,7 @@ namespace Quaretra
 
 				// A higher class value counts as promotion: with LeagueClass 2 and UpdateClass 3
 				// the result is Up.
-				if (reward.LeagueClass != reward.UpdateClass)
+				if (ranking != null && reward.LeagueClass != reward.UpdateClass)
 				{
 					LeagueWeeklyResultPopup.Param p = new LeagueWeeklyResultPopup.Param();
 					p.title = LocaleControl.GetString(6061, LocaleType.Title);
