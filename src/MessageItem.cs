@@ -103,13 +103,16 @@ namespace Quaretra
 			// timeFunc is required; a null value throws here.
 			var currentTime = p.timeFunc();
 			// The countdown only starts while the item is unexpired; otherwise the expired label
-			// remains visible.
+			// is shown.
 			if(currentTime < p.expiredTime) {
 				this.timeCheck = true;
 				this.remainingTime.gameObject.SetActive(true);
 				this.expiredTime.gameObject.SetActive(false);
 			}
 			else {
+				this.timeCheck = false;
+				this.remainingTime.gameObject.SetActive(false);
+				this.expiredTime.gameObject.SetActive(true);
 				if(clickedCallback != null) { clickedCallback(ObjectId, BUTTON_TYPE.Delete); }
 			}
 
