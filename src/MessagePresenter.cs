@@ -24,6 +24,9 @@ protected override void OnOpen()
 				Close(btn.isOk);
 			});
 		}
+		else {
+			Close(false);
+		}
 	});
 }
 
@@ -151,6 +154,9 @@ private void OnMessageItemAllReceipt(MessageListPopup messagePopup)
 				}, "all");
 			}
 			break;
+		default:
+			messagePopup.Show();
+			break;
 		}
 	});
 }
@@ -220,6 +226,9 @@ private void OnMessageItemReceipt(long objectId, MessageListPopup messagePopup)
 						messagePopup.Show();
 					});
 					break;
+				default:
+					messagePopup.Show();
+					break;
 				}
 			});
 		}
@@ -249,10 +258,10 @@ private void OnMessageItemDelete(long objectId, MessageListPopup messagePopup)
 			LoadingIndicator.Active();
 			MessageControl.Delete(data.ObjectID, (int result) => {
 				LoadingIndicator.Complete();
+				messagePopup.Show();
 				if(result != 1000) {
 					return;
 				}
-				messagePopup.Show();
 				UpdateMessage (messagePopup);
 			});
 		}
@@ -406,6 +415,9 @@ private void OnMessageContentsItemReceipt(long objectId, MessageContentsPopup co
 					ViewControl.OpenInventoryShortagePopup(() => {
 						contentsPopup.Show();
 					});
+					break;
+				default:
+					contentsPopup.Show();
 					break;
 				}
 			});
