@@ -131,7 +131,7 @@ namespace Quaretra
 			if ( IsOpened )
 			{
                 RankingUserInfo info = null;
-				if ( MusicRankingMap.TryGetValue( code, out info ) )
+				if ( MusicRankingMap != null && MusicRankingMap.TryGetValue( code, out info ) )
 				{
 					return info;
 				}
@@ -148,7 +148,7 @@ namespace Quaretra
             if(IsOpened)
             {
                 HallOfFameInfo info = null;
-                if( HallOfFameMap.TryGetValue( code, out info ) )
+                if( HallOfFameMap != null && HallOfFameMap.TryGetValue( code, out info ) )
                 {
                     return info;
                 }
@@ -303,14 +303,11 @@ namespace Quaretra
 
             for(int i = 0;i < data.Length; i++)
             {
+                // A null entry has no music code to key it by, so it is skipped.
                 if(data[i] != null)
                 {
                     // Entries are keyed by music code, and a repeated code makes Add throw.
                     HallOfFameMap.Add( (short)data[i].music, data[i] );
-                }
-                else
-                {
-                    HallOfFameMap.Add( (short)data[i].music, null );
                 }
             }
         }
