@@ -45,6 +45,7 @@ namespace Quaretra
 		private ExpandButton hardButton;
 
 		DateTime endTime;
+		private int remainingTimeTaskId;
 
 		// MusicRanking Source
 		[SerializeField, Header("MusicRanking")]
@@ -174,8 +175,7 @@ namespace Quaretra
 		}
 
 		/// <summary>
-		/// Each refresh queues a new countdown task, and earlier tasks keep running until the popup
-		/// is destroyed.
+		/// Each refresh queues a new countdown task, and earlier tasks stop at their next frame.
 		/// </summary>
 		protected override void OnRefresh ()
 		{
@@ -201,8 +201,9 @@ namespace Quaretra
 				});
 			}
 
+			int taskId = ++remainingTimeTaskId;
 			CancellableSignal signal = new CancellableSignal (new CancellableSignal.BooleanFunction(()=>{
-				return this == null;
+				return this == null || taskId != remainingTimeTaskId;
 			}));
 			CoroutineTaskManager.AddTask (RemainingTimeTask(signal, p));
 		}
@@ -210,6 +211,7 @@ namespace Quaretra
 		private IEnumerator RemainingTimeTask (CancellableSignal signal, Param param)
 		{
 			WaitForEndOfFrame wfef = new WaitForEndOfFrame();
+			bool wasRunning = false;
 				
 			while (true)
 			{
@@ -232,6 +234,12 @@ namespace Quaretra
 				{
 					break;
 				}
+				wasRunning = true;
+			}
+			
+			if (!wasRunning)
+			{
+				yield break;
 			}
 			
 			if (state == STATE.MusicRanking) {
