@@ -95,12 +95,10 @@ namespace Quaretra {
             param.musicCount            = MusicDataWrapper.GetMusicDataCount();
 
             param.itemClickedCallback       = delegate(MusicRankingPopup pop, GameObject go) {
-                // Item GameObjects are named by their zero-based row index; the name card takes
-                // the one-based rank, so row "0" becomes rank 1. A name that is not a number
-                // throws here.
+                // Item GameObjects are named by their zero-based row index, and row n shows ranking
+                // n + 1 (ranking 0 is the top entry, shown apart and opened by TheFirst). A name
+                // that is not a number throws here.
                 short ranking = short.Parse(go.name);
-                // The one-based rank is passed on, while TheFirst passes 0 for the same top entry,
-                // so the two reach ShowNameCard with different numbering for rank 1.
                 ShowNameCard(pop, (short)(ranking + 1), MusicRankingPopup.STATE.MusicRanking);
             };
 
@@ -249,9 +247,8 @@ namespace Quaretra {
                 param.albumPath    = musicData.Album.ImageSmallPath;
                 param.musicTitle   = musicData.MusicName;
             }
-            // info is dereferenced without a null check; only a null user is handled as an empty
-            // entry.
-            if(info.user != null) {
+            // A missing info or a null user is handled as an empty entry.
+            if(info != null && info.user != null) {
                 param.nationPath   = info.user.nationCode.HasValue   ? NationDataWrapper.GetData(info.user.nationCode.Value).IconImagePath  : null;
                 param.profilePath  = info.user.profileCode.HasValue  ? ProfileDataWrapper.GetData(info.user.profileCode.Value).IconImagePath : null;
                 param.nickname     = info.user.nickname;
