@@ -66,11 +66,12 @@ namespace Quaretra {
 
             GameControl.UnlockStage(p.selectedCode, delegate(int responseCode) {
                 LoadingIndicator.Complete();
-                // Only 1000 counts as success; on any other code the unlock popup stays hidden and
-                // nothing is shown.
+                // Only 1000 counts as success; on any other code the unlock popup is shown again.
                 if(responseCode == 1000) {
                     popup.Ok();
                     Close(true);
+                } else {
+                    popup.Show();
                 }
             });
         }
