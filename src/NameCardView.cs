@@ -209,7 +209,7 @@ namespace Quaretra
 
             userLevel.SetData(p.levelIcon, p.level, string.Empty);
 
-            if (p.profileImage != null)
+            if (p.nationImage != null)
             {
                 this.nationImage.gameObject.SetActive(true);
                 this.nationImage.SetCdnTexture(p.nationImage, null, null, false);
