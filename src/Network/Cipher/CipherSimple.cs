@@ -215,12 +215,12 @@ namespace Quaretra.Network.Cipher
 			param.a.Thread = new Thread(delegate(object p)
 				{
 					CipherSimple.Param pp = (CipherSimple.Param)p;
-					var byte_data = Convert.FromBase64String(pp.data);
 					pp.a.Progress = 0.2f;
 					if (CancellableSignal.IsCanceled(pp.a.Signal)) { pp.a.Progress = 1.0f; return; }
 					byte[] decoded = null;
 					try
 					{
+						var byte_data = Convert.FromBase64String(pp.data);
 						using (var stream = new MemoryStream())
 						{
 							pp.a.Progress = 0.3f;
