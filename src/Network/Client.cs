@@ -260,6 +260,7 @@ namespace Quaretra.Network
 			public static NetworkHandler lastCall { get; private set; }
 			[JsonIgnore]
 			public WWW www = null;
+			private byte[] requestIv = null;
 			private static LinkedList<WWW> disposeList = new LinkedList<WWW>();
 			public static bool updateDisposeEnabled = true;
 			private static bool isDisposed = false;
@@ -329,7 +330,7 @@ namespace Quaretra.Network
 
 				string jsonString = JsonConvert.SerializeObject(packet);
 
-				byte[] data = UTF8Encoding.UTF8.GetBytes(Quaretra.Network.Cipher.Cipher.encrypt(client.v(iv), jsonString));
+				byte[] data = UTF8Encoding.UTF8.GetBytes(Quaretra.Network.Cipher.Cipher.encrypt(requestIv = client.v(iv), jsonString));
 				var headers = new Dictionary<string, string>();
 				headers.Add("X-SuperStar-AES-IV", iv);
 				headers.Add("X-SuperStar-API-Version", apiVersion.ToString());
@@ -379,7 +380,7 @@ namespace Quaretra.Network
 					delta = getRequestRealDeltaTimeSec();
 				}
 				// 여기서 완료처리!!!
-				onComplete(client.keepV, delta);
+				onComplete(requestIv, delta);
 			}
 			[JsonIgnore]
 			public bool isRetry
