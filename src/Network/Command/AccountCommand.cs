@@ -155,9 +155,9 @@ namespace Quaretra.Network.Command
             {
                 Authentication authentication = null;
 
-                // Unlike the other parsers, this one does not check result for null, so a success
-                // with an empty result passes null to ToObject's caller cast.
-                if (handle.isSucceed)
+                // Like the other parsers, a success with an empty result leaves authentication
+                // null.
+                if (handle.isSucceed && handle.response.result != null)
                 {
                     JObject result = (JObject)handle.response.result;
 
@@ -355,8 +355,8 @@ namespace Quaretra.Network.Command
             {
                 Authentication authentication = null;
 
-                // Like findSNSAccount, the result is cast without a null check.
-                if (handle.isSucceed)
+                // Like findSNSAccount, an empty result leaves authentication null.
+                if (handle.isSucceed && handle.response.result != null)
                 {
                     JObject result = (JObject)handle.response.result;
 
