@@ -103,6 +103,11 @@ namespace Quaretra
 
                 var now = TimeControl.CurrentTime;
 
+                if( Map == null )
+                {
+                    Map = new Dictionary< long, Data >();
+                }
+
                 var emr = Map.GetEnumerator();
                 while(emr.MoveNext())
                 {
@@ -157,8 +162,8 @@ namespace Quaretra
         {
             get
             {
-                // The lists are rebuilt on every read. SetData must have run while opened, because
-                // Map is null before that.
+                // The lists are rebuilt on every read. They stay empty until SetData has run while
+                // opened.
                 UpdateDisplayList();
 
                 var result = new List<Data>();

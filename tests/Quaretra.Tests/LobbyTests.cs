@@ -103,6 +103,8 @@ namespace Quaretra.Tests
 			{
 				s.Login();
 				Assert.Equal(Language.koKR, UserControl.Language);
+				// Before the news is fetched, or after a failed fetch, the lobby still reads the list (LobbyScene.SetStateLoading).
+				Assert.Empty(NewsControl.GetList);
 				Assert.Equal(1000, TestServer.Call(cb => NewsControl.GetNewsData(cb)));
 				Assert.Equal(new long[] { 1 }, NewsControl.GetList.Select(n => n.ObjectID));
 				Assert.Equal(new short[] { 1 }, NoticeControl.GetList.Select(n => n.Code));
