@@ -122,8 +122,7 @@ namespace Quaretra
         }
         public static void UpdateDisplayList()
         {
-            // Map is assumed to be set by SetData by this point; if it is still null,
-            // GetEnumerator throws outside the try block.
+            // Map is set by SetData; until then the language lists are left empty.
             if (IsOpened)
             {
                 if (null == KoreanNoticeList)
@@ -140,6 +139,10 @@ namespace Quaretra
                 // nowTime is not used in this method; time filtering happens in GetList through
                 // IsDisplayed.
                 DateTime nowTime = TimeControl.CurrentTime;
+                if (null == Map)
+                {
+                    return;
+                }
                 var enumerator = Map.GetEnumerator();
                 while (enumerator.MoveNext())
                 {
