@@ -190,8 +190,8 @@ namespace Quaretra
             int npcIndex = 0;
             LoadAsync((list) =>
             {
-                // GetRank is only fired here; execution still continues with a null list, and
-                // indexing it below throws.
+                // With no cached list, GetRank is fired and the callback runs once it answers;
+                // no NPCs are filled in.
                 if (list == null)
                 {
                     LeagueWeeklyControl.GetRank(result =>
@@ -201,7 +201,9 @@ namespace Quaretra
                             case ERROR.SUCCESS:
                                 break;
                         }
+                        callback?.Invoke();
                     });
+                    return;
                 }
                 if (0 < promote)
                 {
