@@ -437,11 +437,9 @@ public class Perspective2dParticle : MonoBehaviour {
 
             var nextPos = p.Pos - dir;
 
-            var zAxis1 = zAxis0;
-
-            // The trailing edge's depth factor adds onto the head's, so the far end of the quad is
-            // drawn taller.
-            zAxis1 += nextPos.z / Z_AxisMax;
+            // The trailing edge uses its own depth factor, so the far end of the quad is sized by
+            // its own depth.
+            var zAxis1 = nextPos.z / Z_AxisMax;
 
             var sizeY0 = ( size.y * zAxis0 ) * 0.5f;
             var sizeY1 = ( size.y * zAxis1 ) * 0.5f;
