@@ -61,7 +61,7 @@ public sealed class Perspective2dSettings : MonoBehaviour {
         var lineWidthAxis = widthAxisHalf / rightMaxIdx;
         var halfLineWidthAxis = lineWidthAxis * 0.5f;
 
-        if( IsDivide ) {
+        if( IsDivide && 0 < leftMaxIdx ) {
 
             var ci = 0;
 
