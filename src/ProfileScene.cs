@@ -648,8 +648,8 @@ namespace Quaretra
             ProfileDataWrapper.Data profileData = ProfileDataWrapper.GetData(code);
 
             param.imagePath = profileData.IconImagePath;
-            // Only the cell at position 0 is marked selected.
-            param.selected = (index == 0) ? true : false;
+            // Only the cell holding the selected profile is marked selected.
+            param.selected = (code == this.selectedProfileCode) ? true : false;
 
             // Reward-only profiles are shown as available only once owned, regardless of level or
             // sale status.
