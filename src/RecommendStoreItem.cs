@@ -63,6 +63,7 @@ namespace Quaretra
 			textPrice.gameObject.SetActive(true);
 
 			objSoldOut.SetActive(false);
+			objIconSoldOut.SetActive(false);
 			objTimeLimit.SetActive(false);
 			objCount.SetActive(false);
 
