@@ -119,7 +119,7 @@ namespace Quaretra
 		protected override void OnBack()
 		{
 			// Back is ignored until the result flow has finished.
-			if(State <= (int)STATE.Complete)
+			if(State < (int)STATE.Complete)
 				return;
 
 			OnExit();
@@ -798,8 +798,7 @@ namespace Quaretra
 		#region LeagueWeekly
 		/// <summary>
 		/// The ranking is saved before the server call so the reversal step can compare the old
-		/// rank with the new one. If the call fails, the flow stops here and never reaches
-		/// Complete.
+		/// rank with the new one. If the call fails, its error is shown and the game restarts.
 		/// </summary>
 		public void SetStateLeagueWeeklyRank()
 		{
@@ -820,6 +819,7 @@ namespace Quaretra
 					break;
 				
 				default:
+					ApiExceptControl.Except(NetworkHandler.lastErrorCode);
 					break;
 				}
 			} );
