@@ -80,6 +80,7 @@ namespace Quaretra {
 					SceneInstance = null;
 				}
 				ClearValues();
+				WaitScene = null;
 			}
 		}
 
@@ -250,15 +251,17 @@ namespace Quaretra {
 				} else {
 					// 증복 씬 체크
 					if(sceneStack.Contains(sceneId) == true) {
-						// Pops the current scene off the top if it is there; the Contains check
+						// Pops the current scene off the top if it is there; the Count check
 						// keeps Peek from throwing on an empty stack at this point.
-						while(sceneId == sceneStack.Peek()) {
+						while(sceneStack.Count > 0 && sceneId == sceneStack.Peek()) {
 							sceneStack.Pop();
 						}
 					}
 
 					// back button
-					sceneStack.Pop();
+					if (sceneStack.Count > 0) {
+						sceneStack.Pop();
+					}
 					// An emptied stack falls back to Lobby, e.g. stack [Lobby] after popping
 					// leaves nothing, so the target becomes Lobby.
 					if (sceneStack.Count == 0) {

@@ -29,5 +29,23 @@ namespace Quaretra.Tests
 				Assert.NotEqual(NetworkControl.ServerState.Unknown, NetworkControl.State);
 			}
 		}
+
+		[Fact]
+		public void AfterARestartDuringASceneChangeTheNextSceneStillLoads()
+		{
+			using (var s = new TestServer())
+			{
+				s.StartGame();
+				Assert.True(TestServer.Pump(() => !SceneControl.IsSceneChanging), "splash loaded");
+				SceneControl.OpenScene(SceneControl.SCENE_TYPE.Title);
+				SceneControl.OpenScene(SceneControl.SCENE_TYPE.Lobby);   // waits for the Title load
+				// A restart closes the scene control and the new start opens it again (Restart.Start, Startup).
+				SceneControl.Close();
+				SceneControl.Open();
+				SceneControl.OpenScene(SceneControl.SCENE_TYPE.Title);
+				Assert.True(TestServer.Pump(() => SceneManager.GetActiveScene().name == "TitleScene"), "TitleScene loaded");
+				Assert.Equal(SceneControl.SCENE_TYPE.Title, SceneControl.SceneId);
+			}
+		}
 	}
 }
