@@ -197,9 +197,9 @@ namespace Quaretra
             ScheduleControl.GetSchedule((responseCode) =>
             {
                 LoadingIndicator.Complete();
+                popup.Show();
                 if (responseCode == 1000)
                 {
-                    popup.Show();
                     popup.SetExpiredTime(ScheduleControl.ExpiredTime);
                     popup.Refresh(GetScheduleCellParam(true));
                 }
@@ -248,6 +248,10 @@ namespace Quaretra
                     {
                         RequestGetSchedule(popup);
                     });
+                }
+                else
+                {
+                    popup.Show();
                 }
             });
         }
