@@ -10,6 +10,7 @@ namespace Quaretra {
 	public class MusicUnlockPresenter : IPresenter {
         new public class Param : IPresenter.Param {
             public short selectedCode;
+            public Difficult difficult;
         }
 
 
@@ -33,7 +34,7 @@ namespace Quaretra {
             param.ticketCount = string.Format(LocaleControl.GetString(30100021L), displayTicket.ToCommaSeparatedStringI());
             // Names the song that must be cleared at the selected difficulty, shown as the next
             // song to play.
-            string musicName  = GameControl.GetMustClearMusic(MusicDataWrapper.GetData(p.selectedCode), GameControl.SelectedDifficult).MusicName;
+            string musicName  = GameControl.GetMustClearMusic(MusicDataWrapper.GetData(p.selectedCode), p.difficult).MusicName;
             param.nextMusicTitle = string.Format(LocaleControl.GetString(30100008L), musicName);
 
             Popup.Open("Popup_Music_Unlock", param , delegate(Popup popup, Popup.Result btn) {

@@ -471,6 +471,7 @@ namespace Quaretra
 
 			MusicUnlockPresenter.Param param = new MusicUnlockPresenter.Param();
 			param.selectedCode = data.Code;
+			param.difficult = selectDiffcult;
 			// The callback ignores the result, so the list refreshes and the cell animation plays
 			// whether or not the unlock went through.
 			PresenterFactory.Open (PresenterFactory.Type.MusicUnlock, param, (IPresenter.Result result) => {
@@ -580,6 +581,7 @@ namespace Quaretra
 
 			MusicUnlockPresenter.Param param = new MusicUnlockPresenter.Param();
 			param.selectedCode = GameControl.SelectedMusicCode;
+			param.difficult = selectDiffcult;
 
 			PresenterFactory.Open(PresenterFactory.Type.MusicUnlock, param, (IPresenter.Result result) => {
 				if(result.isOk) {
@@ -592,7 +594,7 @@ namespace Quaretra
 				else {
 					// When unlock is refused, selection jumps to the music that must be cleared
 					// next and the info panel is rebuilt for it.
-					MusicDataWrapper.Data nextMustClearMusic = GameControl.GetMustClearMusic (MusicDataWrapper.GetData(param.selectedCode), GameControl.SelectedDifficult);
+					MusicDataWrapper.Data nextMustClearMusic = GameControl.GetMustClearMusic (MusicDataWrapper.GetData(param.selectedCode), selectDiffcult);
 					GameControl.SelectedMusicCode = nextMustClearMusic.Code;
 
 					SelectMusic(true);
