@@ -104,9 +104,11 @@ namespace Quaretra {
                 PreloadControl.AddDownloadPath(key, AlbumPath);
                 break;
             case StatisticsType.HighestCardLevel:
-                // Card is only set when the target was present, so this call expects a
-                // HighestCardLevel record that had one.
-                Card.Preload(key, false);
+                // Card is only set when the target was present, so a HighestCardLevel
+                // record without one has no card images to queue.
+                if(Card != null) {
+                    Card.Preload(key, false);
+                }
                 break;
             }
         }
