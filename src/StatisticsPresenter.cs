@@ -21,6 +21,12 @@ namespace Quaretra
                 {
                     LoadingIndicator.Complete();
 
+                    if (list == null)
+                    {
+                        Close(false);
+                        return;
+                    }
+
                     // Null entries are skipped here and again when building cells, so they never
                     // reach the popup.
                     for (int i = 0; i < list.Count; i++)
