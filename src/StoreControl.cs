@@ -251,7 +251,7 @@ namespace Quaretra
             {
                 // LimitedDay　利用時間切れチェック
                 long remainTime = TimeControl.CurrentTimeMs - UserControl.CreatedAt;
-                if (data.LimitedDay < Ext.TimeExtension.MsToDateTime(remainTime).TimeOfDay.TotalDays)
+                if (data.LimitedDay < TimeSpan.FromMilliseconds(remainTime).TotalDays)
                 {
                     return false;
                 }
@@ -999,11 +999,11 @@ namespace Quaretra
                     if (CountMap != null)
                     {
                         CountMap.Clear();
-                    }
-                    // Dictionary.Add throws if the server list holds the same code twice.
-                    foreach (var item in list)
-                    {
-                        CountMap.Add(item.code, item.buyCount);
+                        // Dictionary.Add throws if the server list holds the same code twice.
+                        foreach (var item in list)
+                        {
+                            CountMap.Add(item.code, item.buyCount);
+                        }
                     }
 
                     if (callback != null)
@@ -1035,10 +1035,10 @@ namespace Quaretra
                     if (ConditionCountMap != null)
                     {
                         ConditionCountMap.Clear();
-                    }
-                    foreach (var item in list)
-                    {
-                        ConditionCountMap.Add(item.code, item.buyCount);
+                        foreach (var item in list)
+                        {
+                            ConditionCountMap.Add(item.code, item.buyCount);
+                        }
                     }
 
                     if (callback != null)
