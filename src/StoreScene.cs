@@ -529,7 +529,7 @@ namespace Quaretra
 									if (result == StoreControl.IAP_RESULT.Ok)
 									{
 										data.OnPurchase(events);
-										TrackingBusinessControl.SendProvideList(provideList, isEvent ? "Normal" : "Event", data.AnalyticsData, data.AnalyticsData);
+										TrackingBusinessControl.SendProvideList(provideList, isEvent ? "Event" : "Normal", data.AnalyticsData, data.AnalyticsData);
 										TrackingControl.TrackEvent("03_store", "02_diamondStore", null, null, data.AnalyticsData);
 										TrackingControl.TrackPurchase(data.Sku, data.AnalyticsData, data.CurrencyCode, data.Price, data.Quantity, transactionId, skuDetail, purchaseData, dataSignature);
 										OnTabDiamond();
