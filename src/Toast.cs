@@ -108,10 +108,11 @@ namespace Quaretra
 
             if (completeCallback != null)
             {
-                completeCallback();
-                // Cleared after the call, so a toast started inside the callback keeps its new
-                // callback only if it is assigned after this point.
+                System.Action callback = completeCallback;
+                // Cleared before the call, so a toast started inside the callback keeps its new
+                // callback.
                 completeCallback = null;
+                callback();
             }
         }
 
