@@ -25,9 +25,12 @@ namespace Quaretra
 
             // Hard-coding : 스텝 할당
             stepIndex = 0;
-            // Always starts at the first texture; an empty list throws here.
-            image.texture = p.textures[stepIndex];
-            image.SetNativeSize();
+            // Always starts at the first texture; an empty list leaves the image unset.
+            if (p.textures.Count > 0)
+            {
+                image.texture = p.textures[stepIndex];
+                image.SetNativeSize();
+            }
         }
 
         protected override bool OnClickOverride(GameObject go)
