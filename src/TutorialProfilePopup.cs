@@ -55,10 +55,9 @@ namespace Quaretra
         {
             base.OnBuild();
 
-            // The binding uses the nation event key, while OnClose removes
-            // ProfileScrollView.TouchEvent.Profile; both must name the same event for the unbind
-            // to work.
-            scrollView.BindEvent(NationScrollView.TouchEvent.Nation, (int evt, object arg) =>
+            // The binding and OnClose both use ProfileScrollView.TouchEvent.Profile; both must
+            // name the same event for the unbind to work.
+            scrollView.BindEvent(ProfileScrollView.TouchEvent.Profile, (int evt, object arg) =>
             {
                 OnValueChanged((GameObject)arg);
             });
@@ -116,7 +115,7 @@ namespace Quaretra
         {
             return new ProfileItemView.Param
             {
-                imagePath = ProfileDataWrapper.GetData(index).IconImagePath,
+                imagePath = (paramBuffer as Param).profileItems[index].IconImagePath,
                 selected = (index == selectedIndex) ? true : false,
             };
         }
