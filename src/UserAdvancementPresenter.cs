@@ -95,7 +95,7 @@ namespace Quaretra
 			popup.Hide();
 			LoadingIndicator.Active();
 			// The popup is hidden before the request and closed only after the reward view
-			// finishes. If the response is not 1000 it stays hidden.
+			// finishes. If the response is not 1000 it is shown again.
 			AdvancementControl.Advancement((responseCode) =>
 			{
 				LoadingIndicator.Complete();
@@ -106,6 +106,10 @@ namespace Quaretra
 					{
 						popup.Close();
 					});
+				}
+				else
+				{
+					popup.Show();
 				}
 			});
 		}
@@ -154,6 +158,10 @@ namespace Quaretra
 						popup.Show();
 					}
 				});
+			}
+			else
+			{
+				popup.Show();
 			}
 			});
 		}
