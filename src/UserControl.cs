@@ -495,7 +495,7 @@ namespace Quaretra
         //--- 최대 레벨 여부 
         public static bool IsMaxLevel {
             // A level whose Exp requirement is 0 is treated as the top level.
-            get { return ( LevelData.Exp == 0 ) ? true : false; } 
+            get { return ( IsOpened && LevelData.Exp == 0 ) ? true : false; } 
         }
         //--- 계급  (타이틀)
         public static string Title {
