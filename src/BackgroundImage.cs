@@ -43,7 +43,8 @@ namespace Quaretra
 
 		void OnDestroy()
 		{
-			Instance = null;
+			if (Instance == this)
+				Instance = null;
 		}
 
 		//　画像のセット用

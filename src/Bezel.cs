@@ -75,7 +75,8 @@ namespace Quaretra
 
 		void OnDestroy()
 		{
-			Instance = null;
+			if (Instance == this)
+				Instance = null;
 		}
 
 		// 画面の回転に合わせてベゼルの更新処理を実行する

@@ -27,7 +27,8 @@ namespace Quaretra
         /// </summary>
         private void OnDestroy()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
     }
 }
