@@ -171,10 +171,11 @@ namespace GameServer
 					var have = (JArray)book["card"];
 					if (have.Any(x => (long)x["cardID"] == (long)card["cardID"] && (int)x["grade"] == (int)card["grade"])) continue;
 					have.Add(new JObject { ["cardID"] = card["cardID"], ["grade"] = card["grade"] });
-					// The album point grows by the grade's AP for the card's type, as the client counts it (CardBookArtist.AddSlot).
+					// The album point grows by the grade's AP for the card's type, as the client counts it (CardBookArtist.AddSlot:
+					// a Sign card reads prizmAP and a Prism card signAP, as InventoryScene and CardBookScene pair them).
 					var grade = Row("cgd", (int)card["grade"]);
 					int type = (int)Row("cdd", (long)card["cardID"])["type"];
-					book["albumPoint"] = (int)book["albumPoint"] + (int)grade[type == 1 ? "signAP" : type == 2 ? "prizmAP" : "normalAP"];
+					book["albumPoint"] = (int)book["albumPoint"] + (int)grade[type == 1 ? "prizmAP" : type == 2 ? "signAP" : "normalAP"];
 				}
 				return null;
 			};
