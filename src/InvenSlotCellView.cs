@@ -55,16 +55,16 @@ namespace Quaretra
 		}
 
 
-		public void SetData(int rowIndex, CardChangedDelegate listener, Action<GameObject> callback) {
+		public void SetData(int itemsPerRow, CardChangedDelegate listener, Action<GameObject> callback) {
 			if(isInstantiate) {
 				RefreshCellView();
 				return;
 			}
 			isInstantiate = false;
 
-			// termIndex is rowIndex * dataIndex when rowIndex is positive, and 0 otherwise. For
-			// example, rowIndex 5 and dataIndex 3 give 15, so slots are named 15 to 19.
-			termIndex = 0 < rowIndex ? rowIndex * dataIndex : 0;
+			// termIndex is itemsPerRow * dataIndex when itemsPerRow is positive, and 0 otherwise. For
+			// example, itemsPerRow 5 and dataIndex 3 give 15, so slots are named 15 to 19.
+			termIndex = 0 < itemsPerRow ? itemsPerRow * dataIndex : 0;
 			cardChangedListener = listener;
 			RefreshCellView();
 

@@ -40,13 +40,13 @@ namespace Quaretra {
 			}
 		}
 
-		public void SetData(int rowIndex, NationChangedDelegate listener, GameObject maskarea, int selectIndex, Action<Toggle> callback) {
+		public void SetData(int itemsPerRow, NationChangedDelegate listener, GameObject maskarea, int selectIndex, Action<Toggle> callback) {
 			if (this.isInstantiate) {
 				this.RefreshCellView();
 				return;
 			}
 			this.isInstantiate = true;
-			termIndex = rowIndex * this.dataIndex;
+			termIndex = itemsPerRow * this.dataIndex;
 			this.nationChangedListener = listener;
 			this.RefreshCellView();
 

@@ -47,14 +47,14 @@ namespace Quaretra {
 		/// <summary>
 		/// Setup only runs once per cell instance; later calls just refresh.
 		/// </summary>
-		public void SetData(int rowIndex, ProfileChangedDelegate listener, GameObject maskarea, int selectIndex, Action<Toggle> callback) {
+		public void SetData(int itemsPerRow, ProfileChangedDelegate listener, GameObject maskarea, int selectIndex, Action<Toggle> callback) {
 			if (this.isInstantiate) {
 				this.RefreshCellView();
 				return;
 			}
 			isInstantiate = false;
 			// Absolute index of the first item in this row; with 7 per row, row 2 starts at 14.
-			termIndex = (0 < rowIndex) ? rowIndex * this.dataIndex : 0;
+			termIndex = (0 < itemsPerRow) ? itemsPerRow * this.dataIndex : 0;
 			this.profileChangedListener = listener;
 			this.RefreshCellView();
 
