@@ -17,7 +17,7 @@ namespace Quaretra.Network
 		public static long? userObjectId;
 		public static string accessToken;
 		public static long sessionId;
-		public byte[] keepV;
+		public byte[] keepIV;
 
 		public bool isWork { get; private set; }
 		public bool isPaused { get; private set; }
@@ -209,9 +209,9 @@ namespace Quaretra.Network
 			return builder.ToString();
 		}
 
-		public byte[] v(string randStr)
+		public byte[] toIV(string randStr)
 		{
-			return keepV = System.Text.Encoding.UTF8.GetBytes(randStr);
+			return keepIV = System.Text.Encoding.UTF8.GetBytes(randStr);
 		}
 
 		public class NetworkHandler
@@ -330,7 +330,7 @@ namespace Quaretra.Network
 
 				string jsonString = JsonConvert.SerializeObject(packet);
 
-				byte[] data = UTF8Encoding.UTF8.GetBytes(Quaretra.Network.Cipher.Cipher.encrypt(requestIv = client.v(iv), jsonString));
+				byte[] data = UTF8Encoding.UTF8.GetBytes(Quaretra.Network.Cipher.Cipher.encrypt(requestIv = client.toIV(iv), jsonString));
 				var headers = new Dictionary<string, string>();
 				headers.Add("X-SuperStar-AES-IV", iv);
 				headers.Add("X-SuperStar-API-Version", apiVersion.ToString());

@@ -20,7 +20,7 @@ namespace Quaretra.Tests
 				// The body and IV as Client.NetworkHandler.startRequest makes them.
 				var packet = new Quaretra.Network.Protocol.Request { clazz = "Account", method = "login", paramz = new object[] { 42L, "token" } };
 				string json = JsonConvert.SerializeObject(packet);
-				byte[] iv = Client.instance.v(Client.instance.randomString(16));
+				byte[] iv = Client.instance.toIV(Client.instance.randomString(16));
 				string body = Cipher.encrypt(iv, json);
 
 				Assert.NotEqual(json, body);
