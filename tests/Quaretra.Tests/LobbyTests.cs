@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Quaretra.Tests
 {
-	/// <summary>The lobby's services (issue 13), each through the first commit's controls once logged in.</summary>
+	/// <summary>The lobby's services, each through the first commit's controls once logged in.</summary>
 	public class LobbyTests
 	{
 		[Fact]

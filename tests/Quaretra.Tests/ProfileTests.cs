@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Quaretra.Tests
 {
-	/// <summary>Profile, my room, advancement and the weekly league (issue 17), through the first commit's controls once logged in.</summary>
+	/// <summary>Profile, my room, advancement and the weekly league, through the first commit's controls once logged in.</summary>
 	public class ProfileTests
 	{
 		[Fact]
