@@ -105,7 +105,7 @@ namespace Quaretra
 
                 if( Map == null )
                 {
-                    Map = new Dictionary< long, Data >();
+                    return;
                 }
 
                 var emr = Map.GetEnumerator();
