@@ -17,7 +17,6 @@ namespace Quaretra.Network
 		public static long? userObjectId;
 		public static string accessToken;
 		public static long sessionId;
-		public byte[] keepIV;
 
 		public bool isWork { get; private set; }
 		public bool isPaused { get; private set; }
@@ -211,7 +210,7 @@ namespace Quaretra.Network
 
 		public byte[] toIV(string randStr)
 		{
-			return keepIV = System.Text.Encoding.UTF8.GetBytes(randStr);
+			return System.Text.Encoding.UTF8.GetBytes(randStr);
 		}
 
 		public class NetworkHandler
