@@ -999,7 +999,7 @@ namespace Quaretra
 				int cacheCnt = Touches.Count;
 				int i;
 				for(i = 0; i < cacheCnt; ++i) {
-					Touches[i].EraseMask = false;
+					Touches[i].EraseMask = true;
 				}
 				for(i = 0; i < touchCnt; ++i) {
 					Touch touch = Input.GetTouch(i);

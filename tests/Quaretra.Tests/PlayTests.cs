@@ -58,6 +58,31 @@ namespace Quaretra.Tests
 		}
 
 		[Fact]
+		public void ATouchWhoseFingerIsLiftedIsCanceledThenFreed()
+		{
+			var go = new UnityEngine.GameObject("IngameView");
+			go.SetActive(false);
+			var view = go.AddComponent<IngameView>();
+			view.BtnPause = go.AddComponent<UIButton>();
+			go.SetActive(true);
+			try
+			{
+				// A finger that was down last frame; the input list of this frame (no touches here) no longer holds it.
+				var touch = view.Touches.Alloc();
+				touch.Id = 3;
+				touch.Phase = UnityEngine.TouchPhase.Moved;
+
+				Assert.Same(touch, view.MakeIngameTouches[0]);
+				Assert.Equal(UnityEngine.TouchPhase.Canceled, touch.Phase);
+				Assert.Equal(0, view.MakeIngameTouches.Count);
+			}
+			finally
+			{
+				UnityEngine.Player.Reset();
+			}
+		}
+
+		[Fact]
 		public void StageCompleteGivesTheCardTheRhythmPointsTheResultShowsAndExp()
 		{
 			using (var s = new TestServer())
